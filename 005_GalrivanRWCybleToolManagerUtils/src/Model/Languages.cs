@@ -1,0 +1,10 @@
+namespace Galrivan.RWCybleTool.Manager.Utils.Model
+{
+    /// <summary>
+    /// Numbers follow declaration order from 0; reordering changes stored values.
+    /// </summary>
+    public enum Languages
+    {
+        LanguageFrench = 0, LanguageEnglish, LanguageGerman
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+using System.Windows;
+using System.Windows.Input;
+using PasswordManager.ViewModel;
+
+namespace PasswordManager.View;
+
+/// <summary>
+/// Interaction logic for ResetAllView.xaml
+/// </summary>
+public partial class ResetAllView
+{
+  public ResetAllView(ResetAllViewModel context)
+  {
+    DataContext = context;
+    context.AllUsersResetted += AllUsersResetted;
+    InitializeComponent();
+  }
+
+  private void AllUsersResetted(object? sender, EventArgs e)
+  {
+    DialogResult = true;
+    Close();
+  }
+
+  private void Password_OnKeyDown(object sender, KeyEventArgs e)
+  {
+    if(e.Key != Key.Return)
+      return;
+
+    Keyboard.Focus(PasswordConfirm);
+  }
+}
