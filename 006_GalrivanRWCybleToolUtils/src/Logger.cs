@@ -20,12 +20,15 @@ namespace Galrivan.RWCybleTool.Utils
 
         public enum Module
         {
-            App, Alarms, Connection, Commands, Cybles, Sequencer, Frame, Gui
+            App, Alarms, Connection, Commands, Cybles, Sequencer, Frame, Gui,
+            SystemXml, Comm, RwTool, RwCyble, RWCyble, BASIC_LOG, View, VIEW, viewModel, Utils, Security,
+            PERSO_UPDATE, INTERFACE, FrameMain, Device, Desktop, DataParameterControls, DataParamCtrl, DESKTOP_INTERFACE
         }
 
         public enum Level
         {
             Info, Error, Debug, Test,
+            DEV = Debug, TRACE = Debug, ERROR = Error, error = Error, INFO = Info, INFORMATION = Info, Warn = Info, Warning = Info
         }
 
         /// <summary>

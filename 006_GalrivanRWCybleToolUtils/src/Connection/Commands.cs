@@ -2,8 +2,7 @@ using System;
 using Galrivan.RWCybleTool.Utils.Exceptions;
 using Galrivan.RWCybleTool.Utils.Frames;
 using Galrivan.RWCybleTool.Utils.Parameters;
-using Galrivan.RWCybleTool.Utils.State;
-using static Logger;
+using static Galrivan.RWCybleTool.Utils.Logger;
 
 namespace Galrivan.RWCybleTool.Utils.Connection
 {

@@ -2,7 +2,7 @@ using System;
 using System.Threading;
 using System.IO.Ports;
 using System.Timers;
-using static Logger;
+using static Galrivan.RWCybleTool.Utils.Logger;
 
 namespace Galrivan.RWCybleTool.Utils.Connection
 {

@@ -91,8 +91,8 @@ namespace Galrivan.RWCybleTool.Utils.Converters
         internal DsmrVersionConverterImp()
         {
             this.dsmrList = new Dictionary<int, string>();
-            this.dsmrList[0] = ProductHelper.ToString(ProductType.IntelisDsmr, Frames.FrameManager.Norm.Dsmr2);
-            this.dsmrList[1] = ProductHelper.ToString(ProductType.IntelisDsmr, Frames.FrameManager.Norm.Dsmr4);
+            this.dsmrList[0] = ProductHelper.ToString(ProductType.MBusCybleV2, Frames.FrameManager.Norm.Dsmr2);
+            this.dsmrList[1] = ProductHelper.ToString(ProductType.MBusCybleV2, Frames.FrameManager.Norm.Dsmr4);
         }
         #endregion Constructors
 

@@ -348,7 +348,7 @@ namespace Galrivan.RWCybleTool.Utils.Cyble
                 Cyble.State state = cyble.Status;
                 // Only these states are refreshed and reported; a module awaiting validation just
                 // gets the frame.
-                if (state == Cyble.State.Inactive || state == Cyble.State.Active || state == Cyble.State.Disable)
+                if (state == Cyble.State.Error || state == Cyble.State.Enable || state == Cyble.State.Disable)
                 {
                     cyble.ReceivedFrame(true);
                     UpdateListner(Cyble.Operation.Update, cyble);

@@ -170,7 +170,7 @@ namespace Galrivan.RWCybleTool.Utils.Frames
                     {
                         // A new parameter is created here, so the shared element's parameter is
                         // left unchanged for inverted members.
-                        dataParam = DataParameter.Create(dataParam.Id, dataParam.Name, dataParam.ShortName, Galrivan.RWCybleTool.Utils.Converters.BoolToString.Convert(true));
+                        dataParam = DataParameter.Create(dataParam.Id, dataParam.Name, dataParam.ShortName, Galrivan.RWCybleTool.Utils.Converters.BoolToString.Convert(true), dataParam.Length);
                     }
                     else
                     {

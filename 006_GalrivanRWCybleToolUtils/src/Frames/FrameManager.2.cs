@@ -5,7 +5,6 @@ using Galrivan.RWCybleTool.Utils.Cyble;
 using Galrivan.RWCybleTool.Utils.Parameters;
 using Galrivan.RWCybleTool.Utils.Product;
 using Galrivan.RWCybleTool.Utils.Frames;
-using Galrivan.RWCybleTool.Utils.Frames.Concret;
 
 
 namespace Galrivan.RWCybleTool.Utils.Frames

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Galrivan.RWCybleTool.Utils.Alarm;
-using Galrivan.RWCybleTool.Utils.Frames.RAN;
 using Galrivan.RWCybleTool.Utils.Transformer;
 
 namespace Galrivan.RWCybleTool.Utils.Frames

@@ -6,7 +6,6 @@ using System.Xml.Schema;
 using Galrivan.RWCybleTool.Utils.Product;
 using Galrivan.RWCybleTool.Utils.Product.Display;
 using Galrivan.RWCybleTool.Utils.Transformer;
-using Galrivan.RWCybleTool.Utils.Product.Command;
 
 namespace Galrivan.RWCybleTool.Utils.Helpers
 {
@@ -84,7 +83,7 @@ namespace Galrivan.RWCybleTool.Utils.Helpers
         /// </summary>
         public static DateTime GetDate(IProductProfile profile, string value)
         {
-            if (profile == null || profile.ParameterValueType == ParameterValueType.None)
+            if (profile == null || profile.ParameterValueType == ParameterValueType.Text)
             {
                 return GetDateText(value);
             }
