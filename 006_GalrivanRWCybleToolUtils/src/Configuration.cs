@@ -274,11 +274,20 @@ namespace Galrivan.RWCybleTool.Utils
             }
             catch
             {
-                if (MessageBox.Show(ResxStrings.ConfigurationFileIsWrong,
-                    ResxStrings.WouldYouWantToCreateADefaultConfigurationFile + " ?",
-                    MessageBoxButton.OKCancel, MessageBoxImage.Question, MessageBoxResult.OK) == MessageBoxResult.OK)
+                if (AskCreateDefaultConfigFile())
                     CreateDefaultConfigFile(config.FilePath, pathFile);
             }
+        }
+
+        /// <summary>
+        /// Asks the user to rebuild a settings file that cannot be read; apart from the loading so
+        /// that only the question needs the WPF assemblies.
+        /// </summary>
+        private static bool AskCreateDefaultConfigFile()
+        {
+            return MessageBox.Show(ResxStrings.ConfigurationFileIsWrong,
+                    ResxStrings.WouldYouWantToCreateADefaultConfigurationFile + " ?",
+                    MessageBoxButton.OKCancel, MessageBoxImage.Question, MessageBoxResult.OK) == MessageBoxResult.OK;
         }
 
         /// <summary>

@@ -120,14 +120,7 @@ namespace Galrivan.RWCybleTool.Utils
             }
             else
             {
-                var filedialog = new SaveFileDialog
-                {
-                    DefaultExt = ".xml",
-                    Filter = ResxStrings.XMLfile + " (.xml)|*.xml"
-                };
-
-                result = filedialog.ShowDialog();
-                path = filedialog.FileName;
+                result = AskXmlFilePath(out path);
             }
 
             if (result == true)
@@ -146,6 +139,23 @@ namespace Galrivan.RWCybleTool.Utils
                 }
             }
             Log(Level.Debug, "SaveFrameInXml ended");
+        }
+
+        /// <summary>
+        /// Asks the user where to save; apart from the saving so that only the dialog needs the
+        /// WPF assemblies.
+        /// </summary>
+        private static bool? AskXmlFilePath(out string path)
+        {
+            var filedialog = new SaveFileDialog
+            {
+                DefaultExt = ".xml",
+                Filter = ResxStrings.XMLfile + " (.xml)|*.xml"
+            };
+
+            bool? result = filedialog.ShowDialog();
+            path = filedialog.FileName;
+            return result;
         }
 
         /// <summary>

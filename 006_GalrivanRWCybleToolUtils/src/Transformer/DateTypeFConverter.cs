@@ -27,5 +27,10 @@ namespace Galrivan.RWCybleTool.Utils.Transformer
             hour.AddRange(base.TransformValue(date));
             return hour.ToArray();
         }
+
+        public override byte Length
+        {
+            get { return 4; }
+        }
     }
 }
