@@ -20,6 +20,7 @@ namespace Galrivan.RWCybleTool.Tests
     {
         public MBusDataTests()
         {
+            new LoggerTool();
             Thread.CurrentThread.CurrentCulture = CultureInfo.GetCultureInfo("en-US");
         }
 

@@ -16,6 +16,7 @@ public partial class AuthentifyMasterUserView
     context.MasterUserAuthentified += OnMasterUserAuthentified;
     context.MasterUserAuthentificationFailed += OnMasterUserAuthentificationFailed;
     InitializeComponent();
+    Password.PasswordChanged += (sender, args) => context.Password = Password.Password;
   }
 
 

@@ -17,6 +17,8 @@ public partial class EditUserView
     dataContext = context;
     DataContext = context;
     InitializeComponent();
+    Password.PasswordChanged += (sender, args) => dataContext.Password = Password.Password;
+    PasswordConfirm.PasswordChanged += (sender, args) => dataContext.ConfirmPassword = PasswordConfirm.Password;
   }
 
   public void SetUser(EditUserEventArgs args)

@@ -15,6 +15,8 @@ public partial class ResetAllView
     DataContext = context;
     context.AllUsersResetted += AllUsersResetted;
     InitializeComponent();
+    Password.PasswordChanged += (sender, args) => context.Password = Password.Password;
+    PasswordConfirm.PasswordChanged += (sender, args) => context.ConfirmPassword = PasswordConfirm.Password;
   }
 
   private void AllUsersResetted(object? sender, EventArgs e)

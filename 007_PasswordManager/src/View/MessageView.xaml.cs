@@ -1,0 +1,12 @@
+namespace PasswordManager.View;
+
+/// <summary>
+/// Interaction logic for MessageView.xaml
+/// </summary>
+public partial class MessageView
+{
+  public MessageView()
+  {
+    InitializeComponent();
+  }
+}
