@@ -9,12 +9,11 @@ namespace Galrivan.RWCybleTool.Tests
 {
     /// <summary>
     /// Jobs 22-24: PasswordManager's view models joined as MainWindow joins them, the views played
-    /// by the test. A users file there before the test is put back after it.
+    /// by the test.
     /// </summary>
     public class PasswordManagerTests : IDisposable
     {
-        private readonly string usersFile = Path.Combine(Configuration.StorageDirectory(), "Users.dat");
-        private readonly byte[] previous;
+        private readonly SharedFolderFile usersFile = new SharedFolderFile("Users.dat");
         private readonly UsersManager usersManager = new UsersManager();
         private readonly MainViewModel main;
         private Func<EditUserViewModel, bool> editUser;
@@ -22,10 +21,6 @@ namespace Galrivan.RWCybleTool.Tests
 
         public PasswordManagerTests()
         {
-            Directory.CreateDirectory(Configuration.StorageDirectory());
-            previous = File.Exists(usersFile) ? File.ReadAllBytes(usersFile) : null;
-            File.Delete(usersFile);
-
             main = new MainViewModel(usersManager);
             main.ShowResetAllUsersView += (sender, args) =>
             {
@@ -45,11 +40,7 @@ namespace Galrivan.RWCybleTool.Tests
 
         public void Dispose()
         {
-            File.Delete(usersFile);
-            if (previous != null)
-            {
-                File.WriteAllBytes(usersFile, previous);
-            }
+            usersFile.Dispose();
         }
 
         private static bool SignInMaster(IUsersAdministrationManager manager, string password)

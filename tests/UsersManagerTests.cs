@@ -9,27 +9,15 @@ namespace Galrivan.RWCybleTool.Tests
 {
     /// <summary>
     /// Jobs 2 and 22-24 below the user interface: the program's users file, Users.dat in the
-    /// shared settings folder. A file there before the test is put back after it.
+    /// shared settings folder.
     /// </summary>
     public class UsersManagerTests : IDisposable
     {
-        private readonly string usersFile = Path.Combine(Configuration.StorageDirectory(), "Users.dat");
-        private readonly byte[] previous;
-
-        public UsersManagerTests()
-        {
-            Directory.CreateDirectory(Configuration.StorageDirectory());
-            previous = File.Exists(usersFile) ? File.ReadAllBytes(usersFile) : null;
-            File.Delete(usersFile);
-        }
+        private readonly SharedFolderFile usersFile = new SharedFolderFile("Users.dat");
 
         public void Dispose()
         {
-            File.Delete(usersFile);
-            if (previous != null)
-            {
-                File.WriteAllBytes(usersFile, previous);
-            }
+            usersFile.Dispose();
         }
 
         [Fact]

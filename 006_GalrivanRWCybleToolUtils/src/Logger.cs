@@ -22,7 +22,7 @@ namespace Galrivan.RWCybleTool.Utils
         {
             App, Alarms, Connection, Commands, Cybles, Sequencer, Frame, Gui,
             SystemXml, Comm, RwTool, RwCyble, RWCyble, BASIC_LOG, View, VIEW, viewModel, Utils, Security,
-            PERSO_UPDATE, INTERFACE, FrameMain, Device, Desktop, DataParameterControls, DataParamCtrl, DESKTOP_INTERFACE
+            PERSO_UPDATE, INTERFACE, FrameMain, Device, Desktop, DataParameterControls, DataParamCtrl, DESKTOP_INTERFACE, SECURITY, MMB
         }
 
         public enum Level

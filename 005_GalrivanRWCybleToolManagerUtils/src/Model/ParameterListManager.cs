@@ -206,15 +206,15 @@ namespace Galrivan.RWCybleTool.Manager.Utils.Model {
 
             // Positions come from Parameters, not ParametersView. If VolumeM3 is absent, TakeWhile
             // counts every entry and the insert index is one past the end of Parameters.
-            int indexM3 = Parameters.TakeWhile(parameter => ((DataParameter)parameter).Id != confPerso.ToInt(ParamReference.VolumeM3)).Count();
+            int indexM3 = Parameters.TakeWhile(parameter => ((DataParameter)parameter).Id != confPerso.ToInt(ParamReference.Volume)).Count();
             // uncorrected and pulseX10 must already hold entries, normally set in
             // InitSpecificParameters.
             ParametersView.Insert(indexM3 + 1, uncorrected);
 
-            int indexX10 = Parameters.TakeWhile(parameter => ((DataParameter)parameter).Id != confPerso.ToInt(ParamReference.PulseWeight)).Count();
+            int indexX10 = Parameters.TakeWhile(parameter => ((DataParameter)parameter).Id != confPerso.ToInt(ParamReference.Pulse)).Count();
             ParametersView.Insert(indexX10 + 1, pulseX10);
 
-            ViewVolumeParameter volume = DataParameter(ParamReference.VolumeM3) as ViewVolumeParameter;
+            ViewVolumeParameter volume = DataParameter(ParamReference.Volume) as ViewVolumeParameter;
             if (volume != null) {
                 volume.PulseX10Activated = true;
             }
@@ -243,7 +243,7 @@ namespace Galrivan.RWCybleTool.Manager.Utils.Model {
             ParametersView.Remove(volumes.ElementAt(0));
             ParametersView.Remove(volumes.ElementAt(1));
 
-            ViewVolumeParameter volume = DataParameter(ParamReference.VolumeM3) as ViewVolumeParameter;
+            ViewVolumeParameter volume = DataParameter(ParamReference.Volume) as ViewVolumeParameter;
             if (volume != null) {
                 volume.PulseX10Activated = false;
             }
@@ -251,8 +251,8 @@ namespace Galrivan.RWCybleTool.Manager.Utils.Model {
 
         protected bool IsGasParameter(IDataParameter param) {
             IParametersConfig confParam = ManagerFactory.ParametersConfig(this.ProductType);
-            return confParam.IsA(param, ParamReference.VolumeUncorrectedM3)
-                || confParam.IsA(param, ParamReference.VolumeUncorrectedFt3);
+            return confParam.IsA(param, ParamReference.Uncorrected)
+                || confParam.IsA(param, ParamReference.PulseValuex10);
         }
 
         protected virtual bool ParametersUpdate(string miu) {
@@ -267,7 +267,7 @@ namespace Galrivan.RWCybleTool.Manager.Utils.Model {
         private void AddParametersView(ViewDataParameter elem) {
             IParametersConfig confPerso = ManagerFactory.ParametersConfig(ProductType);
 
-            if (!confPerso.IsA(elem, ParamReference.VolumeM3) && !confPerso.IsA(elem, ParamReference.PulseWeight)) {
+            if (!confPerso.IsA(elem, ParamReference.Volume) && !confPerso.IsA(elem, ParamReference.Pulse)) {
                 ParametersView.Add(new ViewDataParameter(elem));
                 return;
             }
@@ -275,11 +275,11 @@ namespace Galrivan.RWCybleTool.Manager.Utils.Model {
             string newName = string.Empty;
             // If an entry matches both references, the PulseWeight name wins because it is applied
             // last.
-            if (confPerso.IsA(elem, ParamReference.VolumeM3)) {
+            if (confPerso.IsA(elem, ParamReference.Volume)) {
                 newName = ResxStrings.VolumeM3;
             }
 
-            if (confPerso.IsA(elem, ParamReference.PulseWeight)) {
+            if (confPerso.IsA(elem, ParamReference.Pulse)) {
                 newName = ResxStrings.PulseWeight;
             }
 

@@ -10,6 +10,7 @@ namespace Galrivan.RWCybleTool.Utils.Product
         /// matter.
         /// </summary>
         Standard,
-        Icp
+        Icp,
+        FlexNet
     }
 }

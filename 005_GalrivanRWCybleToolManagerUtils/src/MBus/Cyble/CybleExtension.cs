@@ -62,9 +62,9 @@ namespace Galrivan.RWCybleTool.Manager.Utils.MBus.Cyble
         {
             // The stored value is converted with AsInt, since the stored object need not already
             // be an int.
-            var frameCounter = Galrivan.RWCybleTool.Utils.Utils.AsInt(GetDataValue(miu, MBusDataId.FRAME_COUNTER));
+            var frameCounter = Galrivan.RWCybleTool.Utils.Utils.AsInt(GetDataValue(miu, MBusDataId.FrameCounter));
             frameCounter++;
-            SetData(miu, MBusDataId.FRAME_COUNTER, frameCounter);
+            SetData(miu, MBusDataId.FrameCounter, frameCounter);
 
             return frameCounter;
         }

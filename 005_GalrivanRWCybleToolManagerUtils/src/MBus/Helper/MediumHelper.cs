@@ -12,18 +12,18 @@ namespace Galrivan.RWCybleTool.Manager.Utils.MBus.Helper
     {
         public static void SetMedium(ICyble miu, DeviceType medium)
         {
-            miu.SetData(MBusDataId.MBusDeviceID, medium);
+            miu.SetData(MBusDataId.Medium, medium);
             // The display name is derived from the same byte value, so it stays consistent with
             // the stored device ID.
-            miu.SetData(MBusDataId.MBusDeviceTypeName, MBusHeader.DeviceName((byte)medium) );
+            miu.SetData(MBusDataId.MediumDescription, MBusHeader.DeviceName((byte)medium) );
         }
 
         public static DeviceType Medium(ICyble miu)
         {
-            DeviceType? result = (DeviceType?)miu.GetDataValue(MBusDataId.MBusDeviceID);
-            // When no device ID has been stored, the medium falls back to DeviceType.NA instead of
+            DeviceType? result = (DeviceType?)miu.GetDataValue(MBusDataId.Medium);
+            // When no device ID has been stored, the medium falls back to DeviceType.Unknown instead of
             // failing.
-            return result ?? DeviceType.NA;
+            return result ?? DeviceType.Unknown;
         }
 
         public static DeviceType Medium(byte value)

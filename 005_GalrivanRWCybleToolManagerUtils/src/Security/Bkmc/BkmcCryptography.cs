@@ -60,9 +60,8 @@ namespace Galrivan.RWCybleTool.Manager.Utils.Security.Bkmc
 
             if (loadFromFile)
             {
-                X509Certificate2 certFromFile = new X509Certificate2();
                 // Loads a certificate file protected by certPass into the current user's key set.
-                certFromFile.Import(certificate, certPass, X509KeyStorageFlags.UserKeySet);
+                X509Certificate2 certFromFile = new X509Certificate2(certificate, certPass, X509KeyStorageFlags.UserKeySet);
                 DecryptFile(path, certFromFile, log);
                 return;
             }

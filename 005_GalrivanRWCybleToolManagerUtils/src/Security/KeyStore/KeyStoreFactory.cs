@@ -3,7 +3,6 @@ using Galrivan.MBusDriver.API.Customization;
 using Galrivan.RWCybleTool.Utils;
 using Galrivan.RWCybleTool.Utils.Security.KeyStore;
 using Galrivan.RWCybleTool.Utils.Security.Meters;
-using Galrivan.Mcn.Utils.Security;
 
 namespace Galrivan.RWCybleTool.Manager.Utils.Security.KeyStore
 {

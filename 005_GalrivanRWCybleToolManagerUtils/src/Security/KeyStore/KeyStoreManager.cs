@@ -14,9 +14,7 @@ using Galrivan.MBusDriver.API.DataObject.Header;
 using DeviceId = Galrivan.RWCybleTool.Manager.Utils.Security.Meters.DeviceId;
 using Galrivan.Mcn.Utils.Sktf;
 using Galrivan.Mcn.Utils.Sktf.Helpers;
-using Galrivan.RWCybleTool.Utils.Utils;
 using IDevice = Galrivan.Mcn.Utils.KeyStore.IDevice;
-using Galrivan.Mcn.Utils.Security;
 using System.Security.Cryptography;
 
 namespace Galrivan.RWCybleTool.Manager.Utils.Security.KeyStore
@@ -105,17 +103,17 @@ namespace Galrivan.RWCybleTool.Manager.Utils.Security.KeyStore
 
         public byte[] GetEncryptionKey(IProductId nodeAddress)
         {
-            return GetKey(nodeAddress, KeyType.ENC);
+            return GetKey(nodeAddress, KeyType.EncryptionKeyType);
         }
 
         public byte[] GetDecryptionKey(IProductId nodeAddress)
         {
-            return GetKey(nodeAddress, KeyType.DEC);
+            return GetKey(nodeAddress, KeyType.DecryptionKeyType);
         }
 
         public byte[] GetSignatureKey(IProductId nodeAddress)
         {
-            return GetKey(nodeAddress, KeyType.SIGN);
+            return GetKey(nodeAddress, KeyType.SignatureKeyType);
         }
 
         public byte[] GetKey(IProductId nodeAddress, Galrivan.RWCybleTool.Utils.Security.KeyStore.KeyType keyType)
@@ -206,7 +204,7 @@ namespace Galrivan.RWCybleTool.Manager.Utils.Security.KeyStore
             {
                 // Keys from the XML exports are stored under the serial number as an ENC key, so
                 // this lookup never touches product ids.
-                return keyStore.GetKeyForDevice(new SimpleIdentifier(miu), (int)RWCybleTool.Utils.Security.KeyStore.KeyType.ENC);
+                return keyStore.GetKeyForDevice(new SimpleIdentifier(miu), (int)RWCybleTool.Utils.Security.KeyStore.KeyType.EncryptionKeyType);
             }
             catch
             {
@@ -216,7 +214,7 @@ namespace Galrivan.RWCybleTool.Manager.Utils.Security.KeyStore
 
         public void AddBkmcKey(string miu, byte[] key)
         {
-            keyStore.AddDeviceKey(new SimpleIdentifier(miu), (int)RWCybleTool.Utils.Security.KeyStore.KeyType.ENC, key);
+            keyStore.AddDeviceKey(new SimpleIdentifier(miu), (int)RWCybleTool.Utils.Security.KeyStore.KeyType.EncryptionKeyType, key);
         }
 
         public byte[] GetEncryptionKey(HeaderBlock header)
