@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Serialization;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.GridView;
 
 
 namespace Galrivan.ClientControl

@@ -12,7 +12,7 @@ namespace Galrivan.RWCybleTool.DataParameterControls.Components
     {
         public PulseWeightWiredComponent()
         {
-            PulseWeightControl.InitControl(this, EnumModuleCom.WIRED);
+            PulseWeightControl.InitControl(this, EnumModuleCom.MBusWired);
         }
 
         /// <summary>

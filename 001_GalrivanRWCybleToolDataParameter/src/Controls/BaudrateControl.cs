@@ -20,7 +20,7 @@ namespace Galrivan.RWCybleTool.DataParameterControls.Controls
         /// control.
         /// </summary>
         private static readonly List<BaudrateControl> instances = new List<BaudrateControl>();
-        private static ProductType currentProduct = ProductType.NUM_PRODUCT_TYPES;
+        private static ProductType currentProduct = ProductType.Unknown;
         private static FrameManager.Norm currentNorm = FrameManager.Norm.Unknown;
 
         /// <summary>

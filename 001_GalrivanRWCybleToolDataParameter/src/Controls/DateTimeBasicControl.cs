@@ -10,7 +10,7 @@ namespace Galrivan.RWCybleTool.DataParameterControls.Controls
     using System.Windows.Data;
     using ClientControl;
     using Galrivan.Mcn.Utils;
-    using Parameters;
+    using Utils.Parameters;
     using Utils;
     using Utils.Resources;
 
@@ -66,7 +66,7 @@ namespace Galrivan.RWCybleTool.DataParameterControls.Controls
                 MaxWidth = 150
             };
             nowBox = new CheckBox();
-            var nowcStyle = DefaultStyle(nowBox);
+            var nowcStyle = nowBox.DefaultStyle();
             if (nowcStyle != null)
             {
                 nowBox.Style = nowcStyle;
@@ -78,7 +78,7 @@ namespace Galrivan.RWCybleTool.DataParameterControls.Controls
             dateTimePicker.IsEnabled = !nowBox.IsChecked.GetValueOrDefault();
 
             // Kept so Validate can restore the normal look after an error.
-            currentStyle = DefaultStyle(dateTimePicker);
+            currentStyle = dateTimePicker.DefaultStyle();
             if (currentStyle != null)
             {
                 dateTimePicker.Style = currentStyle;
@@ -86,7 +86,7 @@ namespace Galrivan.RWCybleTool.DataParameterControls.Controls
 
             dateTimePicker.VerticalAlignment = VerticalAlignment.Center;
 
-            errorStyle = ErrorStyle(dateTimePicker);
+            errorStyle = dateTimePicker.ErrorStyle();
             var stackPanel = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Stretch};
             stackPanel.Children.Add(dateTimePicker);
             stackPanel.Children.Add(nowBox);
@@ -131,7 +131,7 @@ namespace Galrivan.RWCybleTool.DataParameterControls.Controls
                 MaxWidth = 170,
                 TextAlignment = TextAlignment.Left
             };
-            errorMessage.Style = DefaultStyle(errorMessage);
+            errorMessage.Style = errorMessage.DefaultStyle();
             grid.Children.Add(errorMessage);
             tooltip.Content = grid;
             popup.Child = tooltip;

@@ -6,7 +6,7 @@ namespace Galrivan.RWCybleTool.DataParameterControls.Controls
     using System.Windows.Controls;
     using ClientControl;
     using Galrivan.Mcn.Utils;
-    using Parameters;
+    using Utils.Parameters;
     using Telerik.Windows.Controls;
     using Utils;
     using Utils.Resources;
@@ -51,7 +51,7 @@ namespace Galrivan.RWCybleTool.DataParameterControls.Controls
                 MinWidth = 150
             };
             nowBox = new CheckBox();
-            var nowcStyle = DefaultStyle(nowBox);
+            var nowcStyle = nowBox.DefaultStyle();
             if (nowcStyle != null)
             {
                 nowBox.Style = nowcStyle;

@@ -4,7 +4,7 @@ namespace Galrivan.RWCybleTool.DataParameterControls.Controls
     using System.Globalization;
     using System.Linq;
     using Mcn.Utils;
-    using Parameters;
+    using Utils.Parameters;
     using Utils;
     using Utils.Converters;
 

@@ -4,7 +4,7 @@ namespace Galrivan.RWCybleTool.DataParameterControls.Controls
     using System.Collections.Generic;
     using System.Globalization;
     using Mcn.Utils;
-    using Parameters;
+    using Utils.Parameters;
     using Utils;
     using Utils.Converters;
 

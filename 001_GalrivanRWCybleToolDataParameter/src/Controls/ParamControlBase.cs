@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using Galrivan.RWCybleTool.Utils;
@@ -203,7 +204,7 @@ namespace Galrivan.RWCybleTool.DataParameterControls.Controls
             }
         }
 
-        protected void UpdateTry<TCmd>(Cmd<TCmd> cmd, TCmd arg, string name)
+        protected void UpdateTry<TCmd>(Cmd<TCmd> cmd, TCmd arg, [CallerMemberName] string name = null)
         {
             try
             {
@@ -217,7 +218,7 @@ namespace Galrivan.RWCybleTool.DataParameterControls.Controls
             }
         }
 
-        protected void UpdateTry(Cmd cmd, string name)
+        protected void UpdateTry(Cmd cmd, [CallerMemberName] string name = null)
         {
             try
             {

@@ -114,7 +114,7 @@ namespace Galrivan.RWCybleTool.DataParameterControls.Controls
             {
                 FontWeight = FontWeights.Normal
             };
-            var sStyle = DefaultStyle(check);
+            var sStyle = check.DefaultStyle();
             if (sStyle != null)
             {
                 check.Style = sStyle;
