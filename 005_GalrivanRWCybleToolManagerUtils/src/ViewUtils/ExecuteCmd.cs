@@ -13,12 +13,9 @@ namespace Galrivan.RWCybleTool.Manager.Utils.ViewUtils
 
         public delegate bool CmdRBool();
 
-        private readonly string name;
-
         protected ExecuteCmd(string name)
             : base(name)
         {
-            this.name = name;
         }
 
         /// <summary>

@@ -9,7 +9,7 @@ namespace Galrivan.RWCybleTool.Manager.Utils.ViewUtils
     /// </summary>
     public abstract class ExecuteLog<T>
     {
-        private readonly string name;
+        protected readonly string name;
 
         protected ExecuteLog(string name)
         {
