@@ -4,6 +4,8 @@ using Galrivan.RWCybleTool.Utils.Frames;
 using Galrivan.RWCybleTool.Utils.Parameters;
 using static Galrivan.RWCybleTool.Utils.Logger;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Galrivan.RWCybleTool.MBusWiredManager")]
+
 namespace Galrivan.RWCybleTool.Utils.Connection
 {
     /// <summary>

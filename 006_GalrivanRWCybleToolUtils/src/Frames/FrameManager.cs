@@ -117,13 +117,13 @@ namespace Galrivan.RWCybleTool.Utils.Frames
 
         public enum Norm
         {
-            Info, Galrivan, MBus1_4, MBus, Dsmr2, Dsmr4, Oms, Unknown
+            Info, Galrivan, MBus1_4, MBus, Dsmr2, Dsmr4, Oms, Unknown, En13757_3
         }
 
         public enum Frame
         {
             Anyone, Ack, Basic, Enhanced, Info, Install, AppError, ReadConfig, WriteConfig, MBus, MBusBloc, NoOp, Last, Unlock, Lock, Scanning
-            ,TestModeEnter, TestModeExit, ReadAnywhere
+            ,TestModeEnter, TestModeExit, ReadAnywhere, Data, MiuSelection, ConfigReadFrame = ReadConfig
         }
 
         public enum Request
