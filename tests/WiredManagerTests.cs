@@ -53,7 +53,8 @@ namespace Galrivan.RWCybleTool.Tests
             "<Block id=\"07\">00 00</Block><Block id=\"08\">00 00</Block><Block id=\"0A\">00 00 00 00 00 00 00 00 00 00 00 00</Block>" +
             "<Block id=\"0C\">00 00 00 00 00 00 00 00</Block><Block id=\"0D\">00 00 00</Block><Block id=\"0E\">00 00 00</Block>" +
             "<Block id=\"10\">00</Block><Block id=\"11\">00</Block><Block id=\"12\">00</Block><Block id=\"13\">00</Block>" +
-            "<Block id=\"14\">00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00</Block><Block id=\"15\">00</Block>";
+            "<Block id=\"14\">00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00</Block><Block id=\"15\">00</Block>" +
+            "<Block id=\"16\">00 00</Block><Block id=\"17\">07</Block><Block id=\"18\">00</Block><Block id=\"19\">00</Block>";
 
         private readonly List<EventArgs> events = new List<EventArgs>();
         private MeterBus bus;

@@ -28,7 +28,7 @@ namespace Galrivan.RWCybleTool.Desktop
             var lic = ManagerFactory.License();
             // Title is built as "<WiredMBus text> - <licence mode> - <assembly version>"; with no
             // version the last part is empty but the separator stays.
-            this.Title = Resources.ResxStrings.WiredMBus + " - " + lic.UserMode + " - " + System.Reflection.Assembly.GetExecutingAssembly().GetName().Version?.ToString();
+            this.Title = Desktop.Resources.ResxStrings.WiredMBus + " - " + lic.UserMode + " - " + System.Reflection.Assembly.GetExecutingAssembly().GetName().Version?.ToString();
         }
 
         /// <summary>

@@ -18,7 +18,8 @@ namespace Galrivan.RWCybleTool.Utils
             [EnumInformation("m3", true)]
             M3,
             [EnumInformation("L", true)]
-            L
+            L,
+            m3 = M3
         }
 
         #endregion

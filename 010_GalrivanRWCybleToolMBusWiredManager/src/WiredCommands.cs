@@ -209,15 +209,8 @@ namespace Galrivan.RWCybleTool.MBusWiredManager
         /// </summary>
         public override void Operation(string miu, FrameManager.Cmd cmd, object parameter)
         {
-            FrameManager.Request request;
-            if (cmd == FrameManager.Cmd.EndExchange)
-            {
-                request = FrameManager.Request.SndNke;
-            }
-            else if (!Enum.TryParse(cmd.ToString(), out request))
-            {
-                request = FrameManager.Request.WriteConfig;
-            }
+            var request = cmd == FrameManager.Cmd.EndExchange ? FrameManager.Request.SndNke
+                : cmd == FrameManager.Cmd.Info ? FrameManager.Request.Info : FrameManager.Request.WriteConfig;
             Execute(miu, cmd.ToString(), request, parameter as byte[]);
         }
 

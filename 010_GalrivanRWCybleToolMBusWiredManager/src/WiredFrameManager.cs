@@ -5,7 +5,6 @@ using System.Text;
 using Galrivan.RWCybleTool.MBusWiredManager.Frames;
 using Galrivan.RWCybleTool.MBusWiredManager.Frames.MBusCyble;
 using Galrivan.RWCybleTool.MBusWiredManager.Frames.MBusCyble.Parameters;
-using Galrivan.RWCybleTool.MBusWiredManager.Frames.ParserHandler;
 using Galrivan.RWCybleTool.MBusWiredManager.Frames.ParserHandler.CustomerParameterParserHandler;
 using Galrivan.RWCybleTool.MBusWiredManager.Scanning;
 using Galrivan.RWCybleTool.Managers.ProductLoading;
@@ -461,12 +460,11 @@ namespace Galrivan.RWCybleTool.MBusWiredManager
         }
 
         /// <summary>
-        /// The blocks as read: each value is the block's bytes in hexadecimal.
+        /// Reads blocks, the answer handed to the listeners too.
         /// </summary>
         public override IEnumerable<IDataParameter> ReadParameterBlockFrame(ICyble miu, List<byte> blocksFrame)
         {
-            var frame = ReadBlocks(miu, blocksFrame, true);
-            return frame == null ? null : frame.RawParameters();
+            return ReadParameterBlockSynchro(miu, blocksFrame, true);
         }
 
         public override IEnumerable<IData> ReadMBusBlockSynchro(ICyble miu, List<byte> blocksFrame, bool sendFrame = false)
@@ -490,7 +488,6 @@ namespace Galrivan.RWCybleTool.MBusWiredManager
             {
                 return new AckFrame(id, commands.Expected == WiredCommands.Answer.Selection ? Frame.MiuSelection : Frame.Ack);
             }
-            ProductTypeContext.GetInstance().ProductType = ProductHelper.VersionToProduct(wired.Version, wired.Manufacturer);
             switch (commands.Expected)
             {
                 case WiredCommands.Answer.Info:

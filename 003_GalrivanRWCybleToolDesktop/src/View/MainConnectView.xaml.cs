@@ -40,7 +40,7 @@ namespace Galrivan.RWCybleTool.Desktop.View
         {
             // The connector type is parsed from the selected text, with ConfigConnectorType.M as
             // the fallback value.
-            ConfigConnectorType selectedConnectorType = EnumDescriptor.Parser(ConfigConnectorType.M, context.Method.ConnectorTypes.Value);
+            ConfigConnectorType selectedConnectorType = EnumDescriptor.Parser(ConfigConnectorType.Repeater, context.Method.ConnectorTypes.Value);
             context.Settings.UpdateConnector(selectedConnectorType);
         }
 

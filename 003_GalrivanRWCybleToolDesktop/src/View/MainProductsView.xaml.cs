@@ -114,7 +114,7 @@ namespace Galrivan.RWCybleTool.Desktop.View
             FrameManager.GetInstance().CurrentMiu = null;
 
             // Pilotage via scan secondaire M-BUS
-            if (Configuration.ScanningMode == ConfigScanningMode.ManualSecondaryScanning)
+            if (Configuration.ScanningMode == ConfigScanningMode.SecondaryAddress)
             {
                 FrameManager.GetInstance().IdentifySecondary();
                 return;

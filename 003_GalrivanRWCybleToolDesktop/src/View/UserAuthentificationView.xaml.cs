@@ -20,6 +20,7 @@ namespace Galrivan.RWCybleTool.Desktop.View
             DataContext = context;
 
             InitializeComponent();
+            Password.PasswordChanged += (sender, args) => context.Password = Password.Password;
         }
 
         private void UserNameOnKeyDown(object sender, KeyEventArgs e)

@@ -1,4 +1,3 @@
-using Galrivan.RWCybleTool.MBusWiredManager.Products;
 using Galrivan.RWCybleTool.Utils;
 using Galrivan.RWCybleTool.Utils.Cyble;
 using System;

@@ -24,6 +24,7 @@ using Galrivan.RWCybleTool.Utils.Exceptions;
 using System.Windows.Controls;
 using System.Threading.Tasks;
 using MenuItem = Galrivan.RWCybleTool.Desktop.Controls.Menu.MenuItem;
+using Alarm = Galrivan.RWCybleTool.Utils.Alarm;
 
 namespace Galrivan.RWCybleTool.Desktop.ViewModel
 {
@@ -227,13 +228,13 @@ namespace Galrivan.RWCybleTool.Desktop.ViewModel
         {
             switch (Configuration.ConnectionType)
             {
-                case Alarm.ConfigConnectionType.Broadcast:
+                case Alarm.ConfigConnectionType.PointToPoint:
                     ConnectionBroadcast(Configuration.ConnectorType);
                     break;
-                case Alarm.ConfigConnectionType.Primary:
+                case Alarm.ConfigConnectionType.PrimaryAddress:
                     ConnectionPrimaryAddress();
                     break;
-                case Alarm.ConfigConnectionType.Secondary:
+                case Alarm.ConfigConnectionType.SecondaryAddress:
                     ConnectionSecondaryAddress();
                     break;
                 case Alarm.ConfigConnectionType.Scanning:
@@ -359,7 +360,7 @@ namespace Galrivan.RWCybleTool.Desktop.ViewModel
             products.MultiCyble = false;
             // Connector bc1 fixes the address at 254, the highest; other connectors pass -1, the
             // default of IdentifyThread.
-            var address = type == Alarm.ConfigConnectorType.bc1 ? 254 : -1;
+            var address = type == Alarm.ConfigConnectorType.Optical ? 254 : -1;
 
             //Idenitfication optique, fixer l'adresse à l'adresse maxi soit 254
             Execute(() => { IdentifyThread(address); });
@@ -390,7 +391,7 @@ namespace Galrivan.RWCybleTool.Desktop.ViewModel
             // Scanning runs on this calling thread.
             DisplayView(products);
             StartWaiting(ResxStrings.ScanningMessage, true);
-            bool ln = Configuration.ScanningMode == Alarm.ConfigScanningMode.ln;
+            bool ln = Configuration.ScanningMode == Alarm.ConfigScanningMode.PrimaryAddress;
             if (Configuration.ScanAllPorts)
             {
                 // With all ports selected, the scan range is 0 to 250 instead of the configured

@@ -14,6 +14,7 @@ using Galrivan.RWCybleTool.Desktop.ViewModel.Product.Configuration;
 using Galrivan.RWCybleTool.Manager.Utils;
 using Galrivan.RWCybleTool.Manager.Utils.Model;
 using Galrivan.RWCybleTool.Manager.Utils.Template;
+using Galrivan.RWCybleTool.Managers.ParameterMgt;
 using Galrivan.RWCybleTool.MBusWiredManager.Frames;
 using Galrivan.RWCybleTool.MBusWiredManager.Frames.ParserHandler;
 using Galrivan.RWCybleTool.Utils;

@@ -5,6 +5,7 @@ namespace Galrivan.RWCybleTool.Manager.Utils.Model
     /// </summary>
     public enum Languages
     {
-        LanguageFrench = 0, LanguageEnglish, LanguageGerman
+        LanguageFrench = 0, LanguageEnglish, LanguageGerman,
+        fr_FR = LanguageFrench, en_US = LanguageEnglish, de_DE = LanguageGerman
     }
 }

@@ -7,7 +7,7 @@ namespace Galrivan.RWCybleTool.Manager.Utils.Model
     /// </summary>
     public enum UserModes
     {
-        Manufacturer, Expert, ReadWrite, ReadOnly
+        Manufacturer, Expert, ReadWrite, ReadOnly, Developpement, Greentee, Literal, Supervisor
     }
 
     /// <summary>

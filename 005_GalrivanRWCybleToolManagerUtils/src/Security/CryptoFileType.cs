@@ -5,6 +5,8 @@ namespace Galrivan.RWCybleTool.Manager.Utils.Security
     /// </summary>
     public enum CryptoFileType
     {
-        Bkmc, Sktf, SktfMapping, SktfRsaKey, Pgp, Unknown
+        Bkmc, Sktf, SktfMapping, SktfRsaKey, Pgp, Unknown,
+        AES, IP, SECURIDIAN,
+        Ssl = Bkmc, EtsCert = Sktf, Upk = SktfRsaKey, Kmid = SktfMapping, Undefined = Unknown
     }
 }

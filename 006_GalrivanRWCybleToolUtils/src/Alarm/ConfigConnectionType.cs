@@ -10,7 +10,9 @@ namespace Galrivan.RWCybleTool.Utils.Alarm
         PointToPoint = 0,
         PrimaryAddress = 1,
         SecondaryAddress = 2,
-        Scanning = 3
+        Scanning = 3,
+        None = 4,
+        WNBiSmart = 5
     }
 
     /// <summary>

@@ -91,5 +91,9 @@ namespace Galrivan.RWCybleTool.Utils.Alarm
         /// It defines if the device has an alarm to acquit
         /// </summary>
         PendingAlarm = 75,
+
+        PermanentLeakAlarm = 76,
+        EConsoLowFlowAlarm = 77,
+        ApplicationAlarm = 78
     }
 }

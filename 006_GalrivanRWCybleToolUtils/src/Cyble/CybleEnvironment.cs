@@ -5,7 +5,9 @@ namespace Galrivan.RWCybleTool.Utils.Cyble
         Disabled,
         Monthly,
         BiMonthly,
-        Free
+        Free,
+        Disable = Disabled,
+        Quaterly = Free
     }
 
     public enum EnumFlowConfig

@@ -10,6 +10,8 @@ namespace Galrivan.RWCybleTool.Utils.Exceptions
         Request,
         Configuration,
         Internal,
-        NoKey
+        NoKey,
+        Error,
+        unknown
     }
 }

@@ -17,6 +17,7 @@ namespace Galrivan.RWCybleTool.Utils.Exceptions
             BadFormatedParameter,
             MissingParameter,
             TransformerError,
+            Missing = MissingParameter
         }
 
         /// <summary>

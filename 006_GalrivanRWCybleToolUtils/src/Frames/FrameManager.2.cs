@@ -135,10 +135,29 @@ namespace Galrivan.RWCybleTool.Utils.Frames
         Timeout,
         CustomerIdAsNamur,
         ForTest,
+        ID_DEVICE,
+        ID_TYPE,
+        ID_VERSION,
+        ID_MANUFACTURER,
+        ID_CAPACITY,
+        ID_MODE,
+        ID_RECEIVER,
         /// <summary>
         /// Catch-all for unrecognised references; keep it last.
         /// </summary>
-        Unknown
+        Unknown,
+
+        PARAM_VOLUME = Volume,
+        PARAM_PULSE = Pulse,
+        PARAM_UNCORRECTED = Uncorrected,
+        PARAM_PULSEX10 = PulseValuex10,
+        LeakageMonth = MonthlyLeakage,
+        LeakageYear = YearlyLeakage,
+        BillingPeriod = CustomerBilling,
+        RCM1PeakFlowThreshold = PeakThreshold,
+        RCM1TmeOfUse = TimeOfUse1,
+        RCM2TimeOfUse = TimeOfUse2,
+        METEO_INFO_KEY_ACTIVATION_ENCRYPTION_V16 = Encrypted
     }
 
     /// <summary>

@@ -117,7 +117,7 @@ namespace Galrivan.RWCybleTool.Utils.Frames
 
         public enum Norm
         {
-            Info, Galrivan, MBus1_4, MBus, Dsmr2, Dsmr4, Oms, Unknown, En13757_3
+            Info, Galrivan, MBus1_4, MBus, Dsmr2, Dsmr4, Oms, Unknown, En13757_3, Default, Wireless, Epfl, NormIEC13757_X_2004_07Compliant
         }
 
         public enum Frame
@@ -277,7 +277,19 @@ namespace Galrivan.RWCybleTool.Utils.Frames
             ResetAlarms,
             SelectedFrame,
             ActiveEncryption,
-            Test116
+            Test116,
+
+            END = EndExchange,
+            UNINSTALL = UnInstall,
+            INIT = Install,
+            COMMUNICATION = Exchange,
+            INFO = Info,
+            SELECTED_FRAME = SelectedFrame,
+            STANDARD = Standard,
+            ACTIVATION_ENCRYPTION = ActiveEncryption,
+            UNLOCK = Unlock,
+            READ_CONFIG = ReadConfig,
+            WRITE_CONFIG = WriteConfig
         }
 
     }

@@ -8,5 +8,6 @@ namespace Galrivan.RWCybleTool.Utils.Product
         NoMBus,
         MBus,
         wMBus,
+        Wired = MBus,
     }
 }

@@ -11,6 +11,7 @@ namespace Galrivan.RWCybleTool.Utils.Product
         /// </summary>
         Standard,
         Icp,
-        FlexNet
+        FlexNet,
+        MbusRead
     }
 }

@@ -41,6 +41,10 @@ namespace Galrivan.RWCybleTool.MBusWiredManager.Frames
             Add(Reference.INSTALL, new ByteTransformer());
             Add(Reference.LABO_INFORMATION, new ByteArrayToHexAsciiTransformer(20));
             Add(Reference.BATTERY, new ByteTransformer());
+            Add(Reference.DISPLAY, new ByteArrayToHexAsciiTransformer(2));
+            Add(Reference.MEDIUM, new ByteTransformer());
+            Add(Reference.UNCORRECTED, new ByteTransformer());
+            Add(Reference.PULSE_X10, new ByteTransformer());
             Add(Reference.US_WATER_TEMP, new ByteArrayToHexAsciiTransformer(8));
             Add(Reference.US_K_FLOW_SENSITIVITY, new FloatTransformer());
             Add(Reference.US_CLQ_FLOW_SENSITIVITY, new FloatTransformer());
@@ -90,14 +94,6 @@ namespace Galrivan.RWCybleTool.MBusWiredManager.Frames
         protected override byte[] Orders(List<byte> blocksFrame = null)
         {
             return blocksFrame != null ? blocksFrame.ToArray() : orders;
-        }
-
-        /// <summary>
-        /// The blocks read, each value being the block's bytes in hexadecimal.
-        /// </summary>
-        public IList<IDataParameter> RawParameters()
-        {
-            return DataElements.Select(elem => (IDataParameter)DataParameter.Create(elem.Id, elem.Name, elem.ShortName, Galrivan.RWCybleTool.Utils.Utils.Converter(elem.RawData), elem.RawData, elem.Length)).ToList();
         }
 
         /// <summary>

@@ -4,7 +4,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Galrivan.RWCybleTool.Utils.Logger;
+using Galrivan.RWCybleTool.Utils;
+using static Galrivan.RWCybleTool.Utils.Logger;
 using DataParameter = Galrivan.RWCybleTool.Utils.Parameters.DataParameter;
 using ViewDataParameter = Galrivan.RWCybleTool.Utils.Parameters.ViewDataParameter;
 

@@ -8,6 +8,7 @@ namespace Galrivan.RWCybleTool.Desktop.View.ConnectViews
         {
             // Loads the XAML layout. This view has no other code-behind.
             this.InitializeComponent();
+            this.PasswordBox.PasswordChanged += (sender, args) => ((ViewModel.Connect.ConnectDataContext)this.DataContext).Security.Password = this.PasswordBox.Password;
         }
     }
 }

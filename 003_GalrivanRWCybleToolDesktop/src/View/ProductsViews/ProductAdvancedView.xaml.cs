@@ -149,7 +149,7 @@ namespace Galrivan.RWCybleTool.Desktop.View.ProductsViews
             {
                 Title = ResxStrings.IndexLogPeriod + ".",
                 Filter = ResxStrings.CSVFiles + " (*.csv)|*.csv",
-                InitialDirectory = Configuration.StoragePath,
+                InitialDirectory = Galrivan.RWCybleTool.Utils.Configuration.StoragePath,
                 FileName = "ExportIndexLogPeriod.csv"
             };
 
@@ -179,9 +179,9 @@ namespace Galrivan.RWCybleTool.Desktop.View.ProductsViews
 
             // Only product types 38, 48 and 65 get the advanced list; other types leave it as it
             // was.
-            if (cyble.ProductType != ProductType.ProductType38
-                && cyble.ProductType != ProductType.ProductType65
-                && cyble.ProductType != ProductType.ProductType48)
+            if (cyble.ProductType != ProductType.IntelisMBus
+                && cyble.ProductType != ProductType.InteliswMBus
+                && cyble.ProductType != ProductType.IntelisRf)
             {
                 return;
             }

@@ -1,5 +1,4 @@
 using Galrivan.Mcn.Utils;
-using Galrivan.RWCybleTool.Desktop.Resources;
 using Galrivan.RWCybleTool.Desktop.Model;
 using Galrivan.RWCybleTool.Desktop.View;
 using Galrivan.RWCybleTool.Manager.Utils;
@@ -177,7 +176,7 @@ namespace Galrivan.RWCybleTool.Desktop.View.ProductsViews
                 // test if key is stored
                 var store = CryptographyFactory.GetStore();
                 object keyStored = cyble.GetDataValue((int)ValueType.IsEncrypted);
-                if (store != null && keyStored != null && (bool)keyStored && store.GetKey(new SimpleIdentifier(cyble.Id), Galrivan.RWCybleTool.Utils.Security.KeyStore.KeyType.Passwd) == null)
+                if (store != null && keyStored != null && (bool)keyStored && store.GetKey(new SimpleIdentifier(cyble.Id), Galrivan.RWCybleTool.Utils.Security.KeyStore.KeyType.EncryptionKeyType) == null)
                 {
                     KeyUnknown();
                 }

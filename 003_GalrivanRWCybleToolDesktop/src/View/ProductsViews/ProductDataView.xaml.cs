@@ -4,7 +4,6 @@ using System.Windows.Threading;
 
 using Galrivan.RWCybleTool.Desktop.Model;
 using Galrivan.RWCybleTool.Desktop.ViewModel.Product;
-using Galrivan.RWCybleTool.Desktop.Resources;
 using Galrivan.RWCybleTool.Manager.Utils.Model;
 using Galrivan.RWCybleTool.Utils;
 using Galrivan.RWCybleTool.Utils.Cyble;
@@ -13,6 +12,7 @@ using Galrivan.RWCybleTool.Utils.Frames;
 
 using Galrivan.RWCybleTool.Manager.Utils.Resources;
 
+using FrameManager = Galrivan.RWCybleTool.Utils.Frames.FrameManager;
 using CryptographyFactory = Galrivan.RWCybleTool.Manager.Utils.Security.CryptographyFactory;
 using SimpleIdentifier = Galrivan.RWCybleTool.Manager.Utils.Security.Meters.SimpleIdentifier;
 using IKeyStoreManager = Galrivan.RWCybleTool.Manager.Utils.Security.KeyStore.IKeyStoreManager;
@@ -67,7 +67,7 @@ namespace Galrivan.RWCybleTool.Desktop.View.ProductsViews
                 // InvalidCastException.
                 if (store != null && encryptionMode != null && (bool)encryptionMode)
                 {
-                    if (store.GetKey(new SimpleIdentifier(cyble.Id), KeyType.DecryptionKey) == null)
+                    if (store.GetKey(new SimpleIdentifier(cyble.Id), KeyType.DecryptionKeyType) == null)
                     {
                         // KeyUnknown always throws, so the busy event and the read below never run
                         // when the key is missing.

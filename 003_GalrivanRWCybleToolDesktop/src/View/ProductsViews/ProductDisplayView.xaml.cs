@@ -98,14 +98,14 @@ namespace Galrivan.RWCybleTool.Desktop.View.ProductsViews
 
             // Only product types 38, 48 and 65 have details here; null, unknown and any other type
             // leave the view unchanged.
-            if (cyble == null || cyble.ProductType == ProductType.ProductTypeUnknown)
+            if (cyble == null || cyble.ProductType == ProductType.Unknown)
             {
                 return;
             }
 
-            if (cyble.ProductType != ProductType.ProductType38
-                && cyble.ProductType != ProductType.ProductType48
-                && cyble.ProductType != ProductType.ProductType65)
+            if (cyble.ProductType != ProductType.IntelisMBus
+                && cyble.ProductType != ProductType.IntelisRf
+                && cyble.ProductType != ProductType.InteliswMBus)
             {
                 return;
             }

@@ -135,7 +135,7 @@ namespace Galrivan.RWCybleTool.Desktop.ViewModel.Connect
         {
             return
                 string.CompareOrdinal(Configuration.ComPorts, this.ComPorts.Value) == 0
-                && Configuration.ConnectorType == EnumDescriptor.Parser(ConfigConnectorType.USBRelay, this.ConnectorTypes.Value)
+                && Configuration.ConnectorType == EnumDescriptor.Parser(ConfigConnectorType.RepeaterUSB, this.ConnectorTypes.Value)
                 && Configuration.IsBuffered == this.IsBuffered 
                 && ((!this.IsBuffered) || (Configuration.TimeoutResponse == this.TimeoutResponse && Configuration.TimeoutReadFrame == this.TimeoutReadFrame));
         }
@@ -146,7 +146,7 @@ namespace Galrivan.RWCybleTool.Desktop.ViewModel.Connect
         internal void SaveInConfiguration()
         {
             Configuration.ComPorts = this.ComPorts.Value;
-            Configuration.ConnectorType = EnumDescriptor.Parser(ConfigConnectorType.USBRelay, this.ConnectorTypes.Value);
+            Configuration.ConnectorType = EnumDescriptor.Parser(ConfigConnectorType.RepeaterUSB, this.ConnectorTypes.Value);
             Configuration.IsBuffered = this.IsBuffered;
             Configuration.TimeoutResponse = this.TimeoutResponse;
             Configuration.TimeoutReadFrame = this.TimeoutReadFrame;
@@ -275,11 +275,11 @@ namespace Galrivan.RWCybleTool.Desktop.ViewModel.Connect
         {
             return new List<string>
             {
-                EnumDescriptor.Description(ConfigConnectorType.NoMedia), 
-                EnumDescriptor.Description(ConfigConnectorType.USBRelay),
-                EnumDescriptor.Description(ConfigConnectorType.SpeedSelectionP1Mode), 
-                EnumDescriptor.Description(ConfigConnectorType.OmnicelOptical), 
-                EnumDescriptor.Description(ConfigConnectorType.OpticalReadHead)
+                EnumDescriptor.Description(ConfigConnectorType.Repeater), 
+                EnumDescriptor.Description(ConfigConnectorType.RepeaterUSB),
+                EnumDescriptor.Description(ConfigConnectorType.InductiveHead), 
+                EnumDescriptor.Description(ConfigConnectorType.OpticalWithWakeUp), 
+                EnumDescriptor.Description(ConfigConnectorType.Optical)
             };
         }
 

@@ -2,11 +2,8 @@ using Galrivan.Mcn.Utils;
 using Galrivan.Mcn.Utils.Wpf;
 using Galrivan.Mcn.Utils.Wpf.Commands;
 using Galrivan.RWCybleTool.Desktop.Model;
-using Galrivan.RWCybleTool.MBusWiredManager.Products.Intelis.To;
-using Galrivan.RWCybleTool.MBusWiredManager.To;
 using Galrivan.RWCybleTool.Utils;
 using Galrivan.RWCybleTool.Utils.Frames;
-using Galrivan.RWCybleTool.Utils.Reads;
 using NExpr = System.Linq.Expressions.Expression<System.Func<Galrivan.RWCybleTool.Desktop.ViewModel.Product.ProductDataContext, object>>;
 
 namespace Galrivan.RWCybleTool.Desktop.ViewModel.Product

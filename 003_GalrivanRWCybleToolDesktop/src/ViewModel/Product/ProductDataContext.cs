@@ -105,7 +105,7 @@ namespace Galrivan.RWCybleTool.Desktop.ViewModel.Product
 			// This temporary M-Bus specificity is waiting for the M-Bus Slave Management.
 			// Programming the address from internal address to another one, the activity frame have an internet address 
 			// but the read address is always the internal address.
-			if (miu.ProductType == ProductType.MBus_Wired) return;
+			if (miu.ProductType == ProductType.MBusWired) return;
 
 			// This future M-Bus product specificity is waiting finalize the response of parameters programming 
 			if (miu.ProductType == ProductType.Standalone) return;

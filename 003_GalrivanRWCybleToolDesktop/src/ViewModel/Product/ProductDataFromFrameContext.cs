@@ -7,6 +7,7 @@ using Galrivan.RWCybleTool.Utils.Frames;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
+using FrameManager = Galrivan.RWCybleTool.Desktop.Model.FrameManager;
 
 namespace Galrivan.RWCybleTool.Desktop.ViewModel.Product
 {

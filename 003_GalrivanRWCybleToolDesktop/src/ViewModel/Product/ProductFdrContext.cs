@@ -11,8 +11,9 @@ namespace Galrivan.RWCybleTool.Desktop.ViewModel.Product
     using Galrivan.RWCybleTool.Utils.Alarm;
     using Galrivan.RWCybleTool.Utils.Cyble;
     using Galrivan.RWCybleTool.Utils.Frames;
-    using Galrivan.RWCybleTool.Utils.Units;
+    using static Galrivan.RWCybleTool.Utils.Units;
     using Resources;
+    using FrameManager = Galrivan.RWCybleTool.Desktop.Model.FrameManager;
 
     /// <summary>
     /// This view model exposes four FDR tables and the leakage and backflow flag histories of one

@@ -76,7 +76,7 @@ namespace Galrivan.RWCybleTool.Desktop.ViewModel.Product
 			infos = new List<int>();
 			// Seeds the id list with the TouchReadOutDigit layout before any module is read.
 			// InfoValueList stays empty until Update runs.
-			CheckProduct(ProductType.TouchReadOutDigit, UtilsFrameManager.Norm.Default);
+			CheckProduct(ProductType.MBusCybleV2, UtilsFrameManager.Norm.Default);
 			InfoValueList = new ObservableCollection<CybleData>();
 		}
 
@@ -175,10 +175,10 @@ namespace Galrivan.RWCybleTool.Desktop.ViewModel.Product
 				case ProductType.MinoDt:
 					CheckEchodis();
 					break;
-				case ProductType.Namur:
+				case ProductType.CybleSC:
 					CheckNamur();
 					break;
-				case ProductType.TouchReadOutDigit:
+				case ProductType.MBusCybleV2:
 					CheckMBusV2(norm);
 					break;
 				default:

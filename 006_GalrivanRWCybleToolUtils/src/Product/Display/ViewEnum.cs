@@ -10,6 +10,7 @@ namespace Galrivan.RWCybleTool.Utils.Product.Display
         Configuration,
         FramesSetUp,
         DisplaySetUp,
-        Advanced
+        Advanced,
+        Frames = FramesSetUp
     }
 }

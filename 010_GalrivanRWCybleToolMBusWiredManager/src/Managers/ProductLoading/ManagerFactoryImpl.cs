@@ -90,7 +90,11 @@ namespace Galrivan.RWCybleTool.Managers.ProductLoading
             { ParamReference.Install, Reference.INSTALL },
             { ParamReference.FlowK, Reference.US_K_FLOW_SENSITIVITY },
             { ParamReference.FlowCLQ, Reference.US_CLQ_FLOW_SENSITIVITY },
-            { ParamReference.MeterInfoManuf, Reference.US_TYPES_N_RATIO }
+            { ParamReference.MeterInfoManuf, Reference.US_TYPES_N_RATIO },
+            { ParamReference.DisplayConfig, Reference.DISPLAY },
+            { ParamReference.Medium, Reference.MEDIUM },
+            { ParamReference.Uncorrected, Reference.UNCORRECTED },
+            { ParamReference.PulseValuex10, Reference.PULSE_X10 }
         };
 
         public bool IsKnown(ParamReference id)

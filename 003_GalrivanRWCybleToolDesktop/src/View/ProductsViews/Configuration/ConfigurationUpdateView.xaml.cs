@@ -49,3 +49,16 @@ namespace Galrivan.RWCybleTool.Desktop.View.ProductsViews.Configuration
         #endregion
     }
 }
+
+namespace Galrivan.RWCybleTool.Desktop.View.ProductsViews.Configuration
+{
+    /// <summary>
+    /// The dialog of the linked parameters, as its view model sees it.
+    /// </summary>
+    public interface IConfigurationUpdateView
+    {
+        bool Validated { get; }
+
+        void ShowDialog();
+    }
+}

@@ -10,8 +10,6 @@ using Galrivan.RWCybleTool.Utils.Parameters;
 using System.Windows;
 using System.Windows.Controls;
 using log4net;
-using Galrivan.RWCybleTool.Desktop.UI.MessageBoxes;
-using Galrivan.RWCybleTool.Manager.Utils.Configuration;
 
 namespace Galrivan.RWCybleTool.Desktop.View.ProductsViews.Configuration
 {

@@ -22,17 +22,9 @@ using Galrivan.RWCybleTool.Utils.Frames;
 using Galrivan.RWCybleTool.Utils.MBus;
 using Galrivan.RWCybleTool.Utils.Product;
 using Galrivan.RWCybleTool.Utils.Product.Display;
+using Galrivan.RWCybleTool.Utils.Product.Intelis;
 using ViewProductsView = Galrivan.RWCybleTool.Desktop.View.ProductsViews;
 using FrameManager = Galrivan.RWCybleTool.Desktop.Model.FrameManager;
-using Galrivan.RWCybleTool.Desktop.View.ProductsViews.Menus.Advanced;
-using Galrivan.RWCybleTool.Desktop.View.ProductsViews.Menus.Alarms;
-using Galrivan.RWCybleTool.Desktop.View.ProductsViews.Menus.Configuration;
-using Galrivan.RWCybleTool.Desktop.View.ProductsViews.Menus.Data;
-using Galrivan.RWCybleTool.Desktop.View.ProductsViews.Menus.Display;
-using Galrivan.RWCybleTool.Desktop.View.ProductsViews.Menus.Fdr;
-using Galrivan.RWCybleTool.Desktop.View.ProductsViews.Menus.FramesTester;
-using Galrivan.RWCybleTool.Desktop.View.ProductsViews.Menus.Infos;
-using Galrivan.RWCybleTool.Desktop.View.ProductsViews.Menus.Recalibration;
 
 namespace Galrivan.RWCybleTool.Desktop.View.ProductsViews.Menus
 {
@@ -164,10 +156,10 @@ namespace Galrivan.RWCybleTool.Desktop.View.ProductsViews.Menus
                 listAllAlarms = new List<EAlarmType>
                                     {
                                         EAlarmType.ApplicationAlarm,
-                                        EAlarmType.TamperRemovedAlarm,
-                                        EAlarmType.TransientLeakAlarm,
+                                        EAlarmType.AlarmRealTimeRemoval,
+                                        EAlarmType.AlarmLeakage,
                                         EAlarmType.PermanentLeakAlarm,
-                                        EAlarmType.LowBatAlarm,
+                                        EAlarmType.AlarmBattery,
                                         EAlarmType.EConsoLowFlowAlarm,
                                     };
             }
@@ -234,7 +226,7 @@ namespace Galrivan.RWCybleTool.Desktop.View.ProductsViews.Menus
         {
             // Only the MultiCyble property matters here. Back is visible only when several meters
             // are listed.
-            if (e.PropertyName != Galrivan.Mcn.Utils.NameOf<ViewProductsView.MainProductsView>.Property(model => model.MultiCyble))
+            if (e.PropertyName != Galrivan.Mcn.Utils.NameOf<MainProductsView>.Property(model => model.MultiCyble))
                 return;
             var view = sender as MainProductsView;
             if (view == null)
@@ -281,7 +273,7 @@ namespace Galrivan.RWCybleTool.Desktop.View.ProductsViews.Menus
                     {
                         // For Intelis meters, the tamper alarm is hidden unless
                         // IntelisTamperAlarmFix allows it.
-                        if (!IntelisTamperAlarmFix.ShowTamperAlarms(Cyble) && eAlarmType == EAlarmType.TamperRemovedAlarm)
+                        if (!IntelisTamperAlarmFix.ShowTamperAlarms(Cyble) && eAlarmType == EAlarmType.AlarmRealTimeRemoval)
                             continue;
                         ListAlarms.Add(new Alarm(EAlarm.ToIcon(eAlarmType)));
                     }

@@ -59,6 +59,17 @@ namespace Galrivan.RWCybleTool.MBusWiredManager.Frames.ParserHandler.ConfigParse
             /// </summary>
             BATTERY = 0x15,
             /// <summary>
+            /// Display: volume unit (byte 0), alarm icons shown (byte 1, one bit by icon).
+            /// </summary>
+            DISPLAY = 0x16,
+            /// <summary>
+            /// M-Bus medium of the meter, and for gas its pulse kind: uncorrected volume, ten litres a
+            /// pulse.
+            /// </summary>
+            MEDIUM = 0x17,
+            UNCORRECTED = 0x18,
+            PULSE_X10 = 0x19,
+            /// <summary>
             /// Water temperature (float, bytes 4-7) of an ultrasonic meter.
             /// </summary>
             US_WATER_TEMP = 0x70,

@@ -79,13 +79,13 @@ namespace Galrivan.RWCybleTool.Desktop.Model.Ultrasonic.Recalibration.Fabric
             // ArgumentOutOfRangeException before any frame is sent.
             switch (miu.ProductType)
             {
-                case ProductType.US_INTELIS_MBUS:
+                case ProductType.IntelisMBus:
                     return GetIntelisMbusRecalibrationCommunication();
                 // The wired and wireless M-Bus variants each get their own encrypted helper
                 // instance, built on the shared frame manager.
-                case ProductType.US_INTELIS_WMBUS:
+                case ProductType.InteliswMBus:
                     return GetInteliswMbusRecalibrationCommunication();
-                case ProductType.US_INTELIS_RF:
+                case ProductType.IntelisRf:
                     return GetIntelisRfRecalibrationCommunication();
                 default:
                     throw new ArgumentOutOfRangeException();

@@ -14,6 +14,7 @@ using Galrivan.RWCybleTool.Utils.Cyble;
 using Galrivan.RWCybleTool.Utils.Exceptions;
 using Galrivan.RWCybleTool.Utils.Frames;
 using ManagerResources = Galrivan.RWCybleTool.Manager.Utils.Resources;
+using FrameManager = Galrivan.RWCybleTool.Desktop.Model.FrameManager;
 using RecalibrationModel = Galrivan.RWCybleTool.Desktop.Model.Ultrasonic.Recalibration;
 
 namespace Galrivan.RWCybleTool.Desktop.ViewModel.Product.Ultrasonic.Recalibration
@@ -30,7 +31,7 @@ namespace Galrivan.RWCybleTool.Desktop.ViewModel.Product.Ultrasonic.Recalibratio
             // The frame manager comes from the fabric rather than directly from
             // FrameManager.GetInstance(), so the listener is registered on the same manager the
             // recalibration process uses.
-            var recalibrationFabric = new WaterMeterRecalibrationFabric(FrameManager.GetInstance(), Configuration.StoragePath);
+            var recalibrationFabric = new WaterMeterRecalibrationFabric(FrameManager.GetInstance(), Utils.Configuration.StoragePath);
             frameManager = recalibrationFabric.GetFrameManager();
             RecalibrationProcess = new UltrasonicRecalibrationProcess(recalibrationFabric);
             RecalibrationProcess.PropertyChanged += RecalibrationProcessOnPropertyChanged;

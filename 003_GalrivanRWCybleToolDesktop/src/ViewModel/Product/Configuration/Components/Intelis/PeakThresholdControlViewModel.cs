@@ -1,5 +1,4 @@
 using Galrivan.Mcn.Utils.Wpf;
-using Galrivan.RWCybleTool.Desktop.ViewModel.Products.Common.Configurations;
 using Galrivan.RWCybleTool.MBusWiredManager.Frames;
 using System.Globalization;
 

@@ -1,6 +1,5 @@
 using Galrivan.Mcn.Utils.Extension;
 using Galrivan.Mcn.Utils.Wpf;
-using Galrivan.RWCybleTool.Desktop.ViewModel.Products.Common.Configurations;
 using Galrivan.RWCybleTool.Utils.Frames;
 using System;
 
