@@ -16,6 +16,13 @@ namespace Galrivan.RWCybleTool.DataParameterControls.Controls
     /// </summary>
     public class PulseWeightBox : ComboBox, IComboControl
     {
+        /// <summary>
+        /// The wired modules' list, for boxes declared in XAML.
+        /// </summary>
+        public PulseWeightBox() : this(EnumModuleCom.MBusWired)
+        {
+        }
+
         public PulseWeightBox(EnumModuleCom module)
         {
             PulseWeightControl.InitControl(this, module);

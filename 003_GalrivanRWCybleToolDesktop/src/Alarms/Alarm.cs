@@ -20,7 +20,7 @@ namespace Galrivan.RWCybleTool.Desktop.Alarms
 
         private Alarm(EAlarmIconType icon, string name)
         {
-            Image = string.Format("/Galrivan.RWCybleTool.Desktop;component/src/Images/Alarms/{0}.png", icon);
+            Image = string.Format("/Galrivan.RWCybleTool.Desktop;component/Images/Alarms/{0}.png", icon);
             Title = ResxStrings.ResourceManager.GetString(name, ResxStrings.Culture) ?? name;
         }
 

@@ -60,6 +60,7 @@ namespace Galrivan.RWCybleTool.Desktop.Model
 			{
 				SelectedMius = new List<string>();
 				manager = frameManager;
+				ParametersControlManager.GetInstance().EventSender = this;
 				// Waits 100 ms before subscribing to the wrapped manager.
 				Thread.Sleep(100);
 				manager.AddListener(Received);

@@ -53,7 +53,7 @@ namespace Galrivan.RWCybleTool.Desktop.Controls.Menu
         public MenuItem(string name, string image, ICommand command, bool isView)
             : this(name, (ControlTemplate)null, command, isView)
         {
-            Image = "/Galrivan.RWCybleTool.Desktop;component/src/Images/" + image;
+            Image = "/Galrivan.RWCybleTool.Desktop;component/Images/" + image;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

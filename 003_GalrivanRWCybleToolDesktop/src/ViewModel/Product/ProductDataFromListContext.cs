@@ -37,7 +37,13 @@ namespace Galrivan.RWCybleTool.Desktop.ViewModel.Product
         public void UpdateExternal(ICyble miu)
         {
             UpdateExternal((Cyble)miu);
+            Frame.UpdateExternal((Cyble)miu);
         }
+
+        /// <summary>
+        /// The read of one numbered frame of the same meter.
+        /// </summary>
+        public ProductDataFromFrameContext Frame { get; } = new ProductDataFromFrameContext();
 
         protected override void ViewerShow(IDataFrame frame)
         {

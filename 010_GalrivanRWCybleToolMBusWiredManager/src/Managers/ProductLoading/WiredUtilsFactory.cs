@@ -99,7 +99,7 @@ namespace Galrivan.RWCybleTool.Managers.ProductLoading
 
         public MBusType MBusType => ManagerFactoryImpl.Wireless ? MBusType.wMBus : MBusType.MBus;
 
-        public ProtocolType ProtocolType => intelis ? ProtocolType.Icp : ProtocolType.Standard;
+        public ProtocolType ProtocolType => intelis ? ProtocolType.MbusRead : ProtocolType.Standard;
 
         public DateType DateType => DateType.TypeF;
 
