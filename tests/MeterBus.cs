@@ -40,6 +40,17 @@ namespace Galrivan.RWCybleTool.Tests
 
         public LoggerTool Logger { get; }
 
+        /// <summary>
+        /// The Desktop's frame manager on this bus, over the wired manager that it makes.
+        /// </summary>
+        internal Galrivan.RWCybleTool.Desktop.Model.FrameManager Desktop()
+        {
+            Manager.Utils.ManagerFactory.Init(new Managers.ProductLoading.ManagerFactoryImpl(false));
+            var wired = typeof(Galrivan.RWCybleTool.Desktop.Model.FrameManager).GetMethod("Init", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
+            Galrivan.RWCybleTool.Desktop.Model.FrameManager.InitInstance((WiredFrameManager)wired);
+            return Galrivan.RWCybleTool.Desktop.Model.FrameManager.GetInstance();
+        }
+
         public List<string> Messages { get; } = new List<string>();
 
         public void Dispose()

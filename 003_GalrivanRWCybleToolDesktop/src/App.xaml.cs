@@ -161,6 +161,7 @@ namespace Galrivan.RWCybleTool.Desktop
             try
             {
                 logger = new LoggerTool { ShowMessage = Desktop.MainWindow.UserMessage, ShowMessageWithDetail = Desktop.MainWindow.UserMessage };
+                Helpers.DispatcherHelper.UIDispatcher = Dispatcher;
                 Mcn.Utils.Wpf.SplashScreen.SplashScreenController.Instance.ShowSplashScreen(Desktop.Resources.ResxStrings.WiredMBus);
                 // Subscribed early so exceptions raised on any thread, such as timer callbacks,
                 // are logged and offer a frame save.

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
@@ -37,6 +38,7 @@ namespace Galrivan.RWCybleTool.MBusWiredManager
         private readonly Dictionary<string, byte> primaryAddresses = new Dictionary<string, byte>();
         private readonly SecondaryAddresseManager secondary = new SecondaryAddresseManager();
         private readonly AutoResetEvent progress = new AutoResetEvent(false);
+        private readonly ConcurrentQueue<IFrame> answers = new ConcurrentQueue<IFrame>();
         private int sent;
         private volatile int handled;
         private Dictionary<FrameManager.Request, byte[]> sends = new Dictionary<FrameManager.Request, byte[]>();
@@ -177,6 +179,7 @@ namespace Galrivan.RWCybleTool.MBusWiredManager
                 {
                     progress.WaitOne(10);
                 }
+                Deliver();
                 Collision = LastAnswer == null && (line.BadFrames != bad || line.DatasReceived);
                 if (LastAnswer != null || Collision)
                 {
@@ -197,6 +200,19 @@ namespace Galrivan.RWCybleTool.MBusWiredManager
             // Master and slaves speak in turn: what is left on the line belongs to no request.
             line.Flush();
             Send(request);
+        }
+
+        /// <summary>
+        /// Hands the frames received to the listeners on the thread that waits for them, the one
+        /// that runs the operation: a listener may wait for that thread (its dispatcher).
+        /// </summary>
+        private void Deliver()
+        {
+            IFrame frame;
+            while (answers.TryDequeue(out frame))
+            {
+                SendFrame(frame);
+            }
         }
 
         #endregion
@@ -282,7 +298,8 @@ namespace Galrivan.RWCybleTool.MBusWiredManager
             {
                 // Done once the answer of the last request sent went round every listener, the
                 // Sequencer included, and it sent nothing more.
-                if (handled == sent && Sequencer.IsDone(miu))
+                Deliver();
+                if (handled == sent && answers.IsEmpty && Sequencer.IsDone(miu))
                 {
                     return true;
                 }
@@ -385,7 +402,7 @@ namespace Galrivan.RWCybleTool.MBusWiredManager
                 // An acknowledgement from a meter not identified yet means nothing to the others.
                 if (!Quiet && (frame.Frame != FrameManager.Frame.Ack && frame.Frame != FrameManager.Frame.MiuSelection || CybleManager.GetCyble(frame.MiuId) != null))
                 {
-                    SendFrame(frame);
+                    answers.Enqueue(frame);
                 }
                 handled = request;
                 progress.Set();

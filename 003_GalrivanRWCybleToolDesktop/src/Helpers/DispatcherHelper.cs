@@ -1,5 +1,5 @@
 using System;
-using System.Windows;
+using System.Windows.Threading;
 
 namespace Galrivan.RWCybleTool.Desktop.Helpers
 {
@@ -9,18 +9,22 @@ namespace Galrivan.RWCybleTool.Desktop.Helpers
     public static class DispatcherHelper
     {
         /// <summary>
-        /// Runs the action on the application's thread, waiting for it; at once when called there or
-        /// when there is no application.
+        /// The dispatcher of the user interface thread, which the application gives at its start.
+        /// </summary>
+        public static Dispatcher UIDispatcher { get; set; }
+
+        /// <summary>
+        /// Runs the action on the user interface thread, waiting for it; at once when called there or
+        /// when there is no user interface.
         /// </summary>
         public static void Dispatch(Action action)
         {
-            var dispatcher = Application.Current == null ? null : Application.Current.Dispatcher;
-            if (dispatcher == null || dispatcher.CheckAccess())
+            if (UIDispatcher == null || UIDispatcher.CheckAccess())
             {
                 action();
                 return;
             }
-            dispatcher.Invoke(action);
+            UIDispatcher.Invoke(DispatcherPriority.Normal, action);
         }
     }
 }

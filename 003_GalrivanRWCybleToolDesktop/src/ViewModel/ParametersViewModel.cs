@@ -279,12 +279,11 @@ namespace Galrivan.RWCybleTool.Desktop.ViewModel
     }
 
     /// <summary>
-    /// This switches on the product type of the module itself, not on ProductTypeContext as the
-    /// other commands do.
+    /// This switches on the product family of the module, as the other commands do.
     /// </summary>
     private void ReadRequestTry()
     {
-      switch (CybleManager.GetCyble(CurrentMiu).ProductType)
+      switch (ProductTypeContext.GetInstance().ProductType)
       {
         case ProductType.RFMCyble:
         case ProductType.SoantCyble:

@@ -119,6 +119,10 @@ namespace Galrivan.RWCybleTool.Desktop.View.ProductsViews
                 case ProductType.Pulse:
                 case ProductType.Switch:
                 case ProductType.Swan:
+                // The families whose editors are the view model's (ParametersViewModel.ViewModel).
+                case ProductType.RFMCyble:
+                case ProductType.SoantCyble:
+                case ProductType.NamurCyble:
                     {
                         userControl = configurationView;
                         break;

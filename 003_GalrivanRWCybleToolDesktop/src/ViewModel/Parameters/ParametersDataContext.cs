@@ -170,6 +170,19 @@ namespace Galrivan.RWCybleTool.Desktop.ViewModel.Parameters
 			}
 		}
 
+		public int PurgeNbDays
+		{
+			get { return ParametersPurgeNbDays; }
+			set
+			{
+				if (ParametersPurgeNbDays == value)
+					return;
+
+				ParametersPurgeNbDays = value;
+				FirePropertyChanged(NameOf<ParametersDataContext>.Property(model => model.PurgeNbDays));
+			}
+		}
+
 		private delegate void CmdVoid();
 
 		public ParametersDataContext()
@@ -357,7 +370,7 @@ namespace Galrivan.RWCybleTool.Desktop.ViewModel.Parameters
 			StoragePath = Configuration.StoragePath;
 			ReadingPrefixLogs = Configuration.ReadingPrefixFile;
 			ParametersPrefixLogs = Configuration.ParametersPrefixFile;
-			Configuration.PurgeNbDays = ParametersPurgeNbDays;
+			PurgeNbDays = Configuration.PurgeNbDays;
 			
 			// Must follow the assignments above, since their setters and the Language handler set
 			// mustRestart.
@@ -447,7 +460,7 @@ namespace Galrivan.RWCybleTool.Desktop.ViewModel.Parameters
 			Configuration.StoragePath = StoragePath;
 		    Configuration.InitReadingLogPath(ReadingPrefixLogs);
 			Configuration.InitParameterLogPath(ParametersPrefixLogs);
-			ParametersPurgeNbDays = Configuration.PurgeNbDays;
+			Configuration.PurgeNbDays = ParametersPurgeNbDays;
 
 			// Once a restart-needing change is saved, the banner stays visible even if later edits
 			// match Configuration.

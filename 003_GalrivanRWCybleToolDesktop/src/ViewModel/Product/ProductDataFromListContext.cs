@@ -36,14 +36,16 @@ namespace Galrivan.RWCybleTool.Desktop.ViewModel.Product
 
         public void UpdateExternal(ICyble miu)
         {
-            UpdateExternal((Cyble)miu);
-            Frame.UpdateExternal((Cyble)miu);
+            base.UpdateExternal((Cyble)miu);
+            frame?.UpdateExternal((Cyble)miu);
         }
 
+        private ProductDataFromFrameContext frame;
+
         /// <summary>
-        /// The read of one numbered frame of the same meter.
+        /// The read of one numbered frame of the same meter, made once the view shows it.
         /// </summary>
-        public ProductDataFromFrameContext Frame { get; } = new ProductDataFromFrameContext();
+        public ProductDataFromFrameContext Frame => frame ?? (frame = new ProductDataFromFrameContext());
 
         protected override void ViewerShow(IDataFrame frame)
         {
