@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using Galrivan.RWCybleTool.Desktop.ViewModel.Connect;
 using Galrivan.RWCybleTool.Utils;
 using Galrivan.RWCybleTool.Utils.Alarm;
 using Xunit;
@@ -33,6 +34,59 @@ namespace Galrivan.RWCybleTool.Tests
                     Configuration.PurgeNbDays, Configuration.InitialView, Configuration.StoragePath);
             }
 
+            /// <summary>
+            /// The Desktop's start (App.Initialize) but its WPF language setting.
+            /// </summary>
+            public string DesktopStart()
+            {
+                Configuration.StartupPath = AppDomain.CurrentDomain.BaseDirectory;
+                Configuration.Initialize();
+                Configuration.SetCulture();
+                Configuration.IntelisContinuousWater = Desktop.Properties.Settings.Default.IntelisContinuousWater;
+                Configuration.IntelisIgnoreReversedMeter = Desktop.Properties.Settings.Default.IntelisIgnoreReversedMeter;
+                return string.Join("|", Configuration.ConnectorType, Configuration.TimeoutResponse, Configuration.ConnectionType, Configuration.Rate, Configuration.Parity,
+                    Configuration.IntelisContinuousWater, Configuration.IntelisIgnoreReversedMeter, System.Threading.Thread.CurrentThread.CurrentUICulture.Name);
+            }
+
+            /// <summary>
+            /// The connection settings of the Connect page saved as default (ConnectDataContext's
+            /// Save, whose port test needs WPF), then changed and undone.
+            /// </summary>
+            public string SaveThenUndoConnectionSettings()
+            {
+                Configuration.Initialize();
+                var settings = new SettingDataContext();
+                settings.Initialize(null);
+                settings.ConnectionTypes.Value = EnumDescriptor.Description(ConfigConnectionType.Scanning);
+                settings.ScanToPort = 40;
+                settings.Rates.Value = EnumDescriptor.Description(ConfigBaudrate.Rate9600);
+                var changed = !settings.IsDefaultConfiguration();
+                settings.SaveInConfiguration();
+                Configuration.SaveConfigFile();
+
+                settings.ConnectionTypes.Value = EnumDescriptor.Description(ConfigConnectionType.PrimaryAddress);
+                settings.PrimaryAddress = 17;
+                var undo = settings.CanUndo;
+                settings.Cancel();
+                return string.Join("|", changed, undo, settings.Connection, settings.PrimaryAddress, settings.IsDefaultConfiguration());
+            }
+
+            /// <summary>
+            /// A key file read on the Connect page (SecurityDataContext): whether Read is offered,
+            /// then the error and the keys once read.
+            /// </summary>
+            public string ReadKeyFile(string keyFile, string secretKey, string publicKey, string password)
+            {
+                new LoggerTool();
+                Configuration.Initialize();
+                var security = new SecurityDataContext { KeyFileSelected = keyFile, KeyUpkFileSelected = secretKey, KeyMappingIdFileSelected = publicKey };
+                var offered = security.CanRead();
+                security.Password = password;
+                offered = !offered && security.CanRead();
+                security.ReadFileCommand();
+                return string.Join("|", offered, security.ErrorPending, security.ProductsCount, Configuration.KeysDirectory == Path.GetDirectoryName(keyFile));
+            }
+
             public void ChangeAndSave(string storagePath)
             {
                 Configuration.ComPorts = "COM7";
@@ -49,6 +103,14 @@ namespace Galrivan.RWCybleTool.Tests
 
         private ProgramStart Start()
         {
+            return Start(exeConfig);
+        }
+
+        /// <summary>
+        /// A start of the program whose .config is the file given.
+        /// </summary>
+        internal static ProgramStart Start(string exeConfig)
+        {
             var domain = AppDomain.CreateDomain("start", null, new AppDomainSetup
             {
                 ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
@@ -60,6 +122,24 @@ namespace Galrivan.RWCybleTool.Tests
         public void Dispose()
         {
             File.Delete(exeConfig);
+        }
+
+        [Fact]
+        public void DesktopStartSeedsTheSettingsFileFromItsConfig()
+        {
+            // The program's own .config. (Mono's settings provider reads the applicationSettings of
+            // the process's own program only: here the Settings give their defaults.)
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Galrivan.RWCybleTool.Desktop.exe.config"), exeConfig);
+            var start = Start();
+            try
+            {
+                Assert.Equal("Repeater|1000|PointToPoint|Rate2400|Even|False|False|en-US", start.DesktopStart());
+                Assert.Equal("COM1", XDocument.Load(start.SettingsFile).Descendants("add").Single(add => (string)add.Attribute("key") == "ComPort").Attribute("value").Value);
+            }
+            finally
+            {
+                File.Delete(start.SettingsFile);
+            }
         }
 
         [Fact]

@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Xml.Linq;
 using Galrivan.RWCybleTool.Utils;
-using Galrivan.RWCybleTool.Utils.Cyble;
 using log4net;
 using log4net.Appender;
 using log4net.Config;
@@ -13,7 +10,7 @@ using Xunit;
 namespace Galrivan.RWCybleTool.Tests
 {
     /// <summary>
-    /// Job 27: the program's logger, its error channel and the frames log.
+    /// Job 27: the program's logger and its error channel (the frames log: SettingsViewModelsTests).
     /// </summary>
     public class LoggerTests
     {
@@ -54,26 +51,6 @@ namespace Galrivan.RWCybleTool.Tests
 
             Assert.Contains("port busy", received);
             Assert.Equal("port closed", received.Last());
-        }
-
-        [Fact]
-        public void FramesLogListsTheModules()
-        {
-            new LoggerTool();
-            CybleManager.Add(new Cyble("12345678", 0x2697, 0x32, 0x07));
-            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
-            try
-            {
-                Logger.ToXmlFramesCyble(true, file);
-
-                var module = XDocument.Load(file).Root.Element("Cyble");
-                Assert.Equal("12345678", (string)module.Attribute("Id"));
-                Assert.Equal("ITW", (string)module.Attribute("Manufacturer"));
-            }
-            finally
-            {
-                File.Delete(file);
-            }
         }
     }
 }

@@ -57,7 +57,7 @@ namespace Galrivan.RWCybleTool.Tests
         /// The configuration blocks of an Intelis but the volume and the customer.
         /// </summary>
         private const string Intelis = "<Block id=\"09\">20 4E</Block><Block id=\"70\">00 00 00 00 00 00 00 00</Block><Block id=\"71\">00 00 80 3F</Block>" +
-            "<Block id=\"72\">00 00 00 00</Block><Block id=\"7B\">00 00</Block>" + Blocks;
+            "<Block id=\"72\">00 00 00 00</Block><Block id=\"7B\">00 00 00 00</Block>" + Blocks;
 
         /// <summary>
         /// The other blocks of a Cyble, zero.

@@ -86,15 +86,21 @@ namespace Galrivan.RWCybleTool.Tests
             var publicFile = Write("public.gpg", secretKey.PublicKey.Encode);
             var keyFile = Write("keys.pgp", output => EncryptAndSign(output, Encoding.UTF8.GetBytes(csv), secretKey));
 
-            Assert.Equal(CryptoFileType.Pgp, CryptorFileHelper.FileType(keyFile));
-            CryptorFileHelper.DecryptFile(keyFile, "wrong passphrase", secretFile, publicFile, read.Add, errors.Add, null, false, null);
-            Assert.Single(errors);
-            Assert.Empty(read);
-
-            CryptorFileHelper.DecryptFile(keyFile, "passphrase", secretFile, publicFile, read.Add, errors.Add, null, false, null);
-            Assert.Single(errors);
-            Assert.Equal(new[] { "ITW-12345678-50-7" }, read);
-            Assert.Equal(MeterKey, KeyStoreFactory.Create().GetSignatureKey(Meter()));
+            // Through the Connect page (SecurityDataContext), in a start of the program.
+            var exeConfig = Path.Combine(folder, "Desktop.exe.config");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Galrivan.RWCybleTool.Desktop.exe.config"), exeConfig);
+            var settings = Path.Combine(Configuration.StorageDirectory(), "Desktop.exe.config");
+            try
+            {
+                Assert.Equal(CryptoFileType.Pgp, CryptorFileHelper.FileType(keyFile));
+                Assert.Equal("True|True|0|False", ConfigurationTests.Start(exeConfig).ReadKeyFile(keyFile, secretFile, publicFile, "wrong passphrase"));
+                Assert.Equal("True|False|1|True", ConfigurationTests.Start(exeConfig).ReadKeyFile(keyFile, secretFile, publicFile, "passphrase"));
+                Assert.Equal(MeterKey, KeyStoreFactory.Create().GetSignatureKey(Meter()));
+            }
+            finally
+            {
+                File.Delete(settings);
+            }
         }
 
         [Fact]

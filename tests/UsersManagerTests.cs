@@ -45,6 +45,33 @@ namespace Galrivan.RWCybleTool.Tests
         }
 
         [Fact]
+        public void DesktopSignsInAUserOfTheFileWithTwoTries()
+        {
+            new UsersManager().Reset("master password");
+            var administration = new UsersManager();
+            administration.LoadUsers();
+            administration.AuthentifyMasterUser("master password");
+            administration.CreateNewUser("operator", "operator password");
+
+            // As App.CheckUserAuthorisation does, once per try.
+            var signIn = new UsersManager();
+            signIn.LoadUsers();
+            var view = new Desktop.ViewModel.UserAuthentificationViewModel(signIn) { UserName = "operator" };
+            var failed = 0;
+            view.UserAuthentificationFailed += (sender, args) => failed++;
+            Assert.False(view.ValidateCommand.CanExecute(null));
+            view.Password = "wrong password";
+            view.ValidateCommand.Execute(null);
+            Assert.Equal(1, failed);
+            Assert.False(view.IsAuthentified);
+
+            view.Password = "operator password";
+            view.ValidateCommand.Execute(null);
+            Assert.True(view.IsAuthentified);
+            Assert.Equal(1, failed);
+        }
+
+        [Fact]
         public void CallsBeforeLoadingOrWithoutTheMasterAreRefused()
         {
             new UsersManager().Reset("master password");
