@@ -119,6 +119,17 @@ namespace Galrivan.RWCybleTool.Tests
             return (ProgramStart)domain.CreateInstanceAndUnwrap(typeof(ProgramStart).Assembly.FullName, typeof(ProgramStart).FullName);
         }
 
+        /// <summary>
+        /// A start of the Desktop with its own .config, copied into the folder as Desktop.exe.config:
+        /// its settings file is Desktop.exe.config in the shared folder.
+        /// </summary>
+        internal static ProgramStart StartDesktop(string folder)
+        {
+            var desktopConfig = Path.Combine(folder, "Desktop.exe.config");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Galrivan.RWCybleTool.Desktop.exe.config"), desktopConfig, true);
+            return Start(desktopConfig);
+        }
+
         public void Dispose()
         {
             File.Delete(exeConfig);

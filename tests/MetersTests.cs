@@ -234,9 +234,9 @@ namespace Galrivan.RWCybleTool.Tests
         }
 
         /// <summary>
-        /// A command of the configuration page, which the program runs behind a wait cursor (WPF).
+        /// A command of a page, which the program runs behind a wait cursor (WPF).
         /// </summary>
-        private static void Run(object target, string command, params object[] arguments)
+        internal static void Run(object target, string command, params object[] arguments)
         {
             target.GetType().GetMethods(BindingFlags.NonPublic | BindingFlags.Instance)
                 .Single(method => method.Name == command && method.GetParameters().Length == arguments.Length).Invoke(target, arguments);

@@ -87,19 +87,12 @@ namespace Galrivan.RWCybleTool.Tests
             var keyFile = Write("keys.pgp", output => EncryptAndSign(output, Encoding.UTF8.GetBytes(csv), secretKey));
 
             // Through the Connect page (SecurityDataContext), in a start of the program.
-            var exeConfig = Path.Combine(folder, "Desktop.exe.config");
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Galrivan.RWCybleTool.Desktop.exe.config"), exeConfig);
-            var settings = Path.Combine(Configuration.StorageDirectory(), "Desktop.exe.config");
-            try
+            using (new SharedFolderFile("Desktop.exe.config"))
             {
                 Assert.Equal(CryptoFileType.Pgp, CryptorFileHelper.FileType(keyFile));
-                Assert.Equal("True|True|0|False", ConfigurationTests.Start(exeConfig).ReadKeyFile(keyFile, secretFile, publicFile, "wrong passphrase"));
-                Assert.Equal("True|False|1|True", ConfigurationTests.Start(exeConfig).ReadKeyFile(keyFile, secretFile, publicFile, "passphrase"));
+                Assert.Equal("True|True|0|False", ConfigurationTests.StartDesktop(folder).ReadKeyFile(keyFile, secretFile, publicFile, "wrong passphrase"));
+                Assert.Equal("True|False|1|True", ConfigurationTests.StartDesktop(folder).ReadKeyFile(keyFile, secretFile, publicFile, "passphrase"));
                 Assert.Equal(MeterKey, KeyStoreFactory.Create().GetSignatureKey(Meter()));
-            }
-            finally
-            {
-                File.Delete(settings);
             }
         }
 

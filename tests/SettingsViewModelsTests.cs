@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.IO.Packaging;
 using System.Linq;
-using System.Reflection;
 using System.Xml.Linq;
 using Galrivan.RWCybleTool.Desktop.ViewModel.Parameters;
 using Galrivan.RWCybleTool.Utils;
@@ -33,38 +32,26 @@ namespace Galrivan.RWCybleTool.Tests
         [Fact]
         public void ConnectionSettingsAreSavedReloadedAndUndone()
         {
-            var exeConfig = Path.Combine(folder, "Desktop.exe.config");
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Galrivan.RWCybleTool.Desktop.exe.config"), exeConfig);
-            var settings = Path.Combine(Configuration.StorageDirectory(), "Desktop.exe.config");
-            try
+            using (new SharedFolderFile("Desktop.exe.config"))
             {
-                Assert.Equal("True|True|Scanning|0|True", ConfigurationTests.Start(exeConfig).SaveThenUndoConnectionSettings());
-                Assert.Equal(new[] { "Scanning", "40", "Rate9600" }, ConfigurationTests.Start(exeConfig).Load().Split('|').Skip(3).Take(3));
+                Assert.Equal("True|True|Scanning|0|True", ConfigurationTests.StartDesktop(folder).SaveThenUndoConnectionSettings());
+                Assert.Equal(new[] { "Scanning", "40", "Rate9600" }, ConfigurationTests.StartDesktop(folder).Load().Split('|').Skip(3).Take(3));
             }
-            finally
-            {
-                File.Delete(settings);
-            }
-        }
-
-        private static void Run(ParametersDataContext parameters, string command)
-        {
-            // Cancel and Save run these behind a wait cursor (WPF).
-            typeof(ParametersDataContext).GetMethod(command, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(parameters, null);
         }
 
         [Fact]
         public void ApplicationSettingsAreSavedOrCancelledPurgeDaysIncluded()
         {
             var parameters = new ParametersDataContext { PurgeNbDays = 45, ReadingPrefixLogs = "Reads", StoragePath = folder };
-            Run(parameters, "SaveInConfiguration");
+            // Cancel and Save run these behind a wait cursor (WPF).
+            MetersTests.Run(parameters, "SaveInConfiguration");
             Assert.Equal(45, Configuration.PurgeNbDays);
             Assert.Equal(folder, Configuration.StoragePath);
             Assert.Equal(Path.Combine(folder, "Reads"), Path.Combine(folder, Path.GetFileName(Configuration.ReadingLogFile)).Substring(0, folder.Length + 6));
 
             parameters.PurgeNbDays = 90;
             parameters.StoragePath = "elsewhere";
-            Run(parameters, "CancelParamCommand");
+            MetersTests.Run(parameters, "CancelParamCommand");
             Assert.Equal(45, parameters.PurgeNbDays);
             Assert.Equal(folder, parameters.StoragePath);
             Assert.Equal(45, Configuration.PurgeNbDays);
