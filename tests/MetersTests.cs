@@ -86,9 +86,9 @@ namespace Galrivan.RWCybleTool.Tests
             return manager;
         }
 
-        private static void WaitFor(Func<bool> done)
+        private static void WaitFor(Func<bool> done, int tries = 200)
         {
-            for (int wait = 0; wait < 200 && !done(); wait++)
+            for (int wait = 0; wait < tries && !done(); wait++)
             {
                 Thread.Sleep(50);
             }
@@ -112,10 +112,13 @@ namespace Galrivan.RWCybleTool.Tests
             Configuration.SecondaryAddress = 87654321;
             manager.IdentifySecondary();
             Assert.Equal("87654321", manager.CurrentMiu);
-            // Point to point with three meters on the bus: their answers collide.
+            // Point to point with three meters on the bus: their answers collide. A new connect
+            // leaves the meter before: where nobody answers, no meter is current.
             manager.Identify();
-            manager.Identify(9);
             Assert.Equal("87654321", manager.CurrentMiu);
+            manager.Disconnect();
+            manager.Identify(9);
+            Assert.Null(manager.CurrentMiu);
             Assert.Equal(2, bus.Messages.Count(msg => msg.StartsWith(Utils.Resources.ResxStrings.SeqNoAnswer)));
 
             // A meter found by its secondary address is read selected at 253.
@@ -128,13 +131,38 @@ namespace Galrivan.RWCybleTool.Tests
         {
             Open(Meters);
             var running = new List<string>();
-            manager.AddListener(new FrameManager.EventReceived(evt => running.Add((evt as EventWaiting)?.Message)));
+            int ended = 0;
+            manager.AddListener(new FrameManager.EventReceived(evt =>
+            {
+                if (evt is EventWaiting wait && wait.Enabled)
+                {
+                    running.Add(wait.Message);
+                }
+                else if (evt is EventWaiting)
+                {
+                    ended++;
+                }
+            }));
+            // The scan runs away from the window's thread: nobody at 0 answers before it returns.
             manager.Scanning(true, 0, 4);
+            Assert.Empty(running);
+            WaitFor(() => ended > 0);
             Assert.Equal(new[] { 1, 2, 3 }, ScanningHelper.Answers.Select(answer => answer.PrimaryAddress));
-            Assert.Contains("12345699 ITW (2)", running);
+            Assert.Equal(new[] { "12345678 ITW (1)", "12345699 ITW (2)", "87654321 ITW (3)" }, running);
+            Assert.Equal(1, ended);
+
+            // The whole bus, stopped by the overlay's Cancel once a meter is found: the meters found stay.
+            manager.Scanning(true, 0, 250);
+            WaitFor(() => running.Count > 3);
+            var stopping = System.Diagnostics.Stopwatch.StartNew();
+            manager.Disconnect();
+            Assert.Equal(2, ended);
+            Assert.True(stopping.ElapsedMilliseconds < 10000);
+            Assert.Contains(1, ScanningHelper.Answers.Select(answer => answer.PrimaryAddress));
 
             Configuration.ScanningMode = ConfigScanningMode.SecondaryAddress;
             manager.Scanning(false, 0, 0);
+            WaitFor(() => ended > 2, 1200);
             Assert.Equal(new[] { "12345678", "12345699", "87654321" }, ScanningHelper.Answers.Select(answer => answer.MiuId).OrderBy(id => id));
             Assert.Equal(ProductType.IntelisMBus, ScanningHelper.Answers.Single(answer => answer.MiuId == "12345699").ProductType);
 
@@ -186,6 +214,13 @@ namespace Galrivan.RWCybleTool.Tests
             Assert.Contains("Identification number=12345678", shown);
             Assert.Contains("Primary address=1", shown);
             Assert.Contains("Secondary address=9879-20-07-12345678", shown);
+
+            // The page stops the service once shown: the meter is still read after it.
+            manager.Exchange("12345678");
+            Assert.Equal(1000.0, CybleManager.GetCyble("12345678").GetDataValue((int)MBusDataId.VolumeIndex));
+            manager.ReadConfig("12345678");
+            var config = (ConfigReadFrame)manager.CybleFrame("12345678", UtilsFrameManager.Frame.ReadConfig);
+            Assert.Equal("CUSTOMER0001", config.GetDataParameters(new List<byte> { 0x03 }).Single().Value);
         }
 
         [Fact]

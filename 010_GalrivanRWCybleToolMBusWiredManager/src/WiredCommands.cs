@@ -197,9 +197,23 @@ namespace Galrivan.RWCybleTool.MBusWiredManager
             lastRequest = request;
             sentTick = Environment.TickCount;
             Interlocked.Increment(ref sent);
-            // Master and slaves speak in turn: what is left on the line belongs to no request.
-            line.Flush();
-            Send(request);
+            try
+            {
+                // A stopped service (the Infos page stops it once read) starts again with the next request.
+                if (!line.IsOpenned)
+                {
+                    StartService();
+                }
+                // Master and slaves speak in turn: what is left on the line belongs to no request.
+                line.Flush();
+                Send(request);
+            }
+            catch
+            {
+                // A request that could not be sent leaves no selection or frame count behind.
+                ResetLink();
+                throw;
+            }
         }
 
         /// <summary>
@@ -291,8 +305,25 @@ namespace Galrivan.RWCybleTool.MBusWiredManager
         {
             Address(miu);
             this.sends = sends;
-            int retries = 0;
             Sequencer.Add(name, miu, frames, requests);
+            try
+            {
+                return Wait(miu, name);
+            }
+            catch
+            {
+                // Nor a batch that nothing will answer.
+                Sequencer.Ending(miu);
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Starts the batch and waits until it ends; false when the meter stopped answering.
+        /// </summary>
+        private bool Wait(string miu, string name)
+        {
+            int retries = 0;
             Sequencer.NextStep(miu, FrameManager.Frame.NoOp);
             while (true)
             {

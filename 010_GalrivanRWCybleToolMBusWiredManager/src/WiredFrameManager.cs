@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using Galrivan.RWCybleTool.MBusWiredManager.Frames;
 using Galrivan.RWCybleTool.MBusWiredManager.Frames.MBusCyble;
 using Galrivan.RWCybleTool.MBusWiredManager.Frames.MBusCyble.Parameters;
@@ -34,6 +35,8 @@ namespace Galrivan.RWCybleTool.MBusWiredManager
         private readonly string serialNumber;
         private readonly byte[] version;
         private readonly Dictionary<string, byte> selectedFrames = new Dictionary<string, byte>();
+        private Thread scan;
+        private volatile bool scanStopped;
 
         /// <param name="serialNumber">Serial number of the licence, written with the laboratory information</param>
         /// <param name="version">Version of the program (8 bytes), written with the laboratory information</param>
@@ -91,31 +94,40 @@ namespace Galrivan.RWCybleTool.MBusWiredManager
         }
 
         /// <summary>
-        /// Scans the bus: each primary address of the range, or the secondary addresses by wildcards
-        /// narrowed digit by digit where the answers collide. running gets each meter found,
-        /// endWaiting is called at the end.
+        /// Scans the bus away from the calling thread: each primary address of the range, or the
+        /// secondary addresses by wildcards narrowed digit by digit where the answers collide.
+        /// running gets each meter found, endWaiting is called at the end; Disconnect stops it.
         /// </summary>
         public void Scanning(bool primary, int start, int end, Action endWaiting, Action<string> running)
         {
             ScanningHelper.Answers.Clear();
-            try
+            scanStopped = false;
+            scan = new Thread(() =>
             {
-                if (primary)
+                try
                 {
-                    for (int address = start; address <= end; address++)
+                    if (primary)
                     {
-                        Found(Find((byte)address), running);
+                        for (int address = start; address <= end && !scanStopped; address++)
+                        {
+                            Found(Find((byte)address), running);
+                        }
+                    }
+                    else
+                    {
+                        ScanSecondary("FFFFFFFF", running);
                     }
                 }
-                else
+                catch (Exception e)
                 {
-                    ScanSecondary("FFFFFFFF", running);
+                    Logger.ErrorSend("WiredFrameManager.Scanning " + e.Message);
                 }
-            }
-            finally
-            {
-                endWaiting();
-            }
+                finally
+                {
+                    endWaiting();
+                }
+            }) { IsBackground = true };
+            scan.Start();
         }
 
         /// <summary>
@@ -123,7 +135,7 @@ namespace Galrivan.RWCybleTool.MBusWiredManager
         /// </summary>
         private void ScanSecondary(string mask, Action<string> running)
         {
-            if (!commands.Select(null, SecondaryAddress(mask), 1))
+            if (scanStopped || !commands.Select(null, SecondaryAddress(mask), 1))
             {
                 return;
             }
@@ -199,10 +211,14 @@ namespace Galrivan.RWCybleTool.MBusWiredManager
         }
 
         /// <summary>
-        /// Leaves the meters: SND_NKE to the selected ones (253), which deselects them.
+        /// Leaves the meters: stops a running scan (the meters found stay), then SND_NKE to the
+        /// selected ones (253), which deselects them; no meter is current any more.
         /// </summary>
         public void Disconnect()
         {
+            scanStopped = true;
+            scan?.Join();
+            CurrentMiu = null;
             commands.Request(null, WiredCommands.Answer.Data, commands.Reset(SecondaryAddresseManager.SECONDARY));
         }
 
