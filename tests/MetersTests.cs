@@ -186,8 +186,9 @@ namespace Galrivan.RWCybleTool.Tests
             foreach (var id in new[] { "12345678", "87654321" })
             {
                 var miu = CybleManager.GetCyble(id);
-                data.UpdateExternal(miu);
+                // As ProductDataView.UpdateData calls them.
                 data.UpdateDataList(miu, (int)LoggerState.ColumnIndexes.Value);
+                data.UpdateExternal(miu);
                 read.AddRange(data.DataList.Where(value => value.ReadData != "Date and time").Select(value => value.ReadData + "=" + value.ValueData));
             }
             Assert.Equal(new[] { "Backflow volume=10", "Volume index=1000", "Backflow volume=0", "Volume index=1" }, read);
@@ -208,7 +209,7 @@ namespace Galrivan.RWCybleTool.Tests
             manager.Identify(1);
             var infos = new ProductInfosContext();
             infos.UpdateInfoList(CybleManager.GetCyble("12345678"));
-            WaitFor(() => infos.Miu != null);
+            WaitFor(() => !manager.IsServiceStarted());
             var shown = infos.InfoValueList.Select(info => info.ReadData + "=" + info.ValueData).ToList();
             Assert.Contains("Manufacturer=ITW", shown);
             Assert.Contains("Identification number=12345678", shown);
@@ -297,6 +298,7 @@ namespace Galrivan.RWCybleTool.Tests
             var parameters = new ParametersViewModel { Enabled = true, IsExpertView = true };
             var controls = Read(parameters, 2, "12345699");
             Assert.Equal("CUSTOMER0002", Control(controls, ParamReference.CustomerId).OldValueString);
+            Assert.True(parameters.WriteCmd.CanExecute(null));
             Control(controls, ParamReference.CustomerId).Value.Value = "NEWCUSTOMER1";
             Control(controls, ParamReference.Volume).Value.Value = "5";
             Run(parameters, "WriteRequest");

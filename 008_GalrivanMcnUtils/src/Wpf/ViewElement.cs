@@ -15,7 +15,7 @@ namespace Galrivan.Mcn.Utils.Wpf
         private IEnumerable<T> valueList;
         private string error;
         private string description;
-        private bool isEnabled = true;
+        private bool isEnabled;
 
         /// <inheritdoc />
         public event PropertyChangedEventHandler PropertyChanged;
@@ -79,7 +79,7 @@ namespace Galrivan.Mcn.Utils.Wpf
         }
 
         /// <summary>
-        /// Whether the user can edit the value
+        /// Whether the user can edit the value; not until the editor enables it
         /// </summary>
         public bool IsEnabled
         {

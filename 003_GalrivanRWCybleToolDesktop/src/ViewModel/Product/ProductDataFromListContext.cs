@@ -34,10 +34,18 @@ namespace Galrivan.RWCybleTool.Desktop.ViewModel.Product
             FrameManager.GetInstance().Exchange(miu.Id);
         }
 
+        /// <summary>
+        /// The view calls it after UpdateDataList: the list, emptied by the base, shows the data
+        /// frame read last.
+        /// </summary>
         public void UpdateExternal(ICyble miu)
         {
             base.UpdateExternal((Cyble)miu);
             frame?.UpdateExternal((Cyble)miu);
+            if (FrameManager.GetInstance().CybleFrame(miu.Id, Utils.Frames.FrameManager.Frame.Data) is IDataFrame read)
+            {
+                ViewerShow(read);
+            }
         }
 
         private ProductDataFromFrameContext frame;
