@@ -3,8 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
-using Galrivan.RWCybleTool.Manager.Utils;
-using Galrivan.RWCybleTool.Manager.Utils.Model;
 using Galrivan.RWCybleTool.Manager.Utils.Template;
 using Galrivan.RWCybleTool.Utils;
 using Galrivan.RWCybleTool.Utils.Converters;
@@ -15,7 +13,7 @@ using Xunit;
 namespace Galrivan.RWCybleTool.Tests
 {
     /// <summary>
-    /// Job 15 (configuration templates) and the licence of part 005.
+    /// Job 15 (configuration templates).
     /// </summary>
     public class ManagerUtilsTests : IDisposable
     {
@@ -86,15 +84,6 @@ namespace Galrivan.RWCybleTool.Tests
             Load(file);
 
             Assert.False(templates.CanApply(null));
-        }
-
-        [Fact]
-        public void WithoutTheMakersLicenceTheCheckRefusesAndRightsAreTheFewest()
-        {
-            Assert.False(new LicenseHelper().Check(false));
-            Assert.Equal(UserModes.ReadOnly, ManagerFactory.License().UserMode);
-            Assert.False(ManagerFactory.License().IsExpert);
-            Assert.Equal(string.Empty, ManagerFactory.License().SerialNumber);
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Security.Authentication;
 using Galrivan.RWCybleTool.Utils;
 using Galrivan.RWCybleTool.Utils.UserAuthentification;
 using Xunit;
@@ -8,8 +7,8 @@ using Xunit;
 namespace Galrivan.RWCybleTool.Tests
 {
     /// <summary>
-    /// Jobs 2 and 22-24 below the user interface: the program's users file, Users.dat in the
-    /// shared settings folder.
+    /// Job 2 and the rules of the program's users file, Users.dat in the shared settings folder
+    /// (jobs 22-24 go through PasswordManagerTests).
     /// </summary>
     public class UsersManagerTests : IDisposable
     {
@@ -18,30 +17,6 @@ namespace Galrivan.RWCybleTool.Tests
         public void Dispose()
         {
             usersFile.Dispose();
-        }
-
-        [Fact]
-        public void MasterAdministersUsersWhoThenSignIn()
-        {
-            var administration = new UsersManager();
-            administration.Reset("master password");
-            administration.CreateNewUser("operator", "operator password");
-            administration.CreateNewUser("removed", "removed password");
-            administration.UpdateUser("operator", "technician", "technician password");
-            administration.DeleteUser("removed");
-
-            var signIn = new UsersManager();
-            signIn.LoadUsers();
-            Assert.Equal(new[] { "technician" }, signIn.GetAllUserName());
-            signIn.AuthentifyUser("technician", "technician password");
-            Assert.Throws<AuthenticationException>(() => signIn.AuthentifyUser("technician", "operator password"));
-            Assert.Throws<ArgumentException>(() => signIn.AuthentifyUser("operator", "operator password"));
-            Assert.Throws<ArgumentException>(() => signIn.AuthentifyUser("MASTER USER", "master password"));
-
-            Assert.Throws<AuthenticationException>(() => signIn.AuthentifyMasterUser("technician password"));
-            Assert.False(signIn.MasterUserAuthentified);
-            signIn.AuthentifyMasterUser("master password");
-            Assert.True(signIn.MasterUserAuthentified);
         }
 
         [Fact]

@@ -186,12 +186,15 @@ namespace Galrivan.RWCybleTool.Desktop
                     // runs.
                     Environment.Exit(0);
                 }
+                // The sign-in dialog is the first window: closing it must not end the application.
+                ShutdownMode = ShutdownMode.OnExplicitShutdown;
                 // V2.4.10 - User mode authentification
                 CheckUserAuthorisation();
                 logger.Log(Logger.Module.SystemXml, Logger.Level.Debug, String.Format("Application starting - new MainWindow"));
                 // Created only after CheckUserAuthorisation, by which point the user mode may
                 // already have been lowered to Expert.
                 MainWindow = new MainWindow();
+                ShutdownMode = ShutdownMode.OnMainWindowClose;
 
             }
             catch (Exception ex)

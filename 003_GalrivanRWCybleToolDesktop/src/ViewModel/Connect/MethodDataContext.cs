@@ -12,6 +12,7 @@ namespace Galrivan.RWCybleTool.Desktop.ViewModel.Connect
     using Galrivan.Mcn.Utils;
     using Galrivan.Mcn.Utils.Wpf;
     using Galrivan.Mcn.Utils.Wpf.Commands;
+    using Galrivan.RWCybleTool.Desktop.Helpers;
     using Galrivan.RWCybleTool.Desktop.Model;
     using Galrivan.RWCybleTool.Desktop.Resources;
     using Galrivan.RWCybleTool.Utils;
@@ -161,14 +162,15 @@ namespace Galrivan.RWCybleTool.Desktop.ViewModel.Connect
         {
             Log(Logger.Level.Info, string.Format("PortIsOk, change ComPorts : {0}", ComPorts.Value));
             var serialPortTest = new SerialPortTest(this.ComPorts.Value, DelayTestPort);
-            var lastCursor = Mouse.OverrideCursor;
-            Mouse.OverrideCursor = Cursors.Wait;
+            Cursor lastCursor = null;
+            // Test port and Undo run it on a pool thread: the cursor belongs to the user interface thread.
+            DispatcherHelper.Dispatch(() => { lastCursor = Mouse.OverrideCursor; Mouse.OverrideCursor = Cursors.Wait; });
             // The port counts as working even when the test fails, if a unit is current and the
             // chosen port equals the saved one.
             this.SetTestPort(serialPortTest.Test(null) || (FrameManager.GetInstance().CurrentMiu != null
                                                   && Configuration.ComPorts != null
                                                   && this.ComPorts.Value == Configuration.ComPorts));
-            Mouse.OverrideCursor = lastCursor;
+            DispatcherHelper.Dispatch(() => Mouse.OverrideCursor = lastCursor);
             this.OnPropertyChanged(NameOf<MethodDataContext>.Property(m => m.ErrorVisibility));
         }
 
