@@ -12,6 +12,7 @@ using Galrivan.RWCybleTool.Manager.Utils.Template;
 using Galrivan.RWCybleTool.Manager.Utils.Model;
 using Galrivan.RWCybleTool.MBusWiredManager.Frames;
 using Galrivan.RWCybleTool.MBusWiredManager.Frames.MBusCyble;
+using Galrivan.RWCybleTool.MBusWiredManager.Products.Helpers;
 using Galrivan.RWCybleTool.MBusWiredManager.Scanning;
 using Galrivan.RWCybleTool.Utils;
 using Galrivan.RWCybleTool.Utils.Alarm;
@@ -120,6 +121,9 @@ namespace Galrivan.RWCybleTool.Tests
             manager.Identify(9);
             Assert.Null(manager.CurrentMiu);
             Assert.Equal(2, bus.Messages.Count(msg => msg.StartsWith(Utils.Resources.ResxStrings.SeqNoAnswer)));
+            // As DisplayProductView does then: with no meter, no "version not managed" message.
+            Assert.False(CybleMappingHelper.CanManageVersion(CybleManager.GetCyble(manager.CurrentMiu), true));
+            Assert.DoesNotContain(bus.Messages, msg => msg.StartsWith(MBusWiredManager.Resources.ResxStrings.VersionNotManaged));
 
             // A meter found by its secondary address is read selected at 253.
             manager.Exchange("87654321");

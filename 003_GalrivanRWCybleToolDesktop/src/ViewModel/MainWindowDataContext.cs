@@ -388,7 +388,7 @@ namespace Galrivan.RWCybleTool.Desktop.ViewModel
             products.BackToList = true;
             eventManager.PrepareToScanning();
             // The products view is shown before scanning starts, so results can fill its list;
-            // Scanning runs on this calling thread.
+            // Scanning returns at once and ends the waiting itself when the scan is over.
             DisplayView(products);
             StartWaiting(ResxStrings.ScanningMessage, true);
             bool ln = Configuration.ScanningMode == Alarm.ConfigScanningMode.PrimaryAddress;

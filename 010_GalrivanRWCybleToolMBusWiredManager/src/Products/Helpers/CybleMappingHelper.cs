@@ -11,14 +11,15 @@ namespace Galrivan.RWCybleTool.MBusWiredManager.Products.Helpers
     public static class CybleMappingHelper
     {
         /// <summary>
-        /// A meter whose product is known; otherwise the user is told when showMessage.
+        /// A meter whose product is known; otherwise the user is told when showMessage and a
+        /// meter was given (with none, the user has been told that nobody answered).
         /// </summary>
         public static bool CanManageVersion(ICyble miu, bool showMessage)
         {
             bool managed = miu != null && miu.ProductType != ProductType.Unknown;
-            if (!managed && showMessage)
+            if (!managed && showMessage && miu != null)
             {
-                Logger.UIMessage(Resources.ResxStrings.VersionNotManaged, miu == null ? string.Empty : miu.Id, false, false);
+                Logger.UIMessage(Resources.ResxStrings.VersionNotManaged, miu.Id, false, false);
             }
             return managed;
         }
