@@ -45,7 +45,7 @@ namespace Galrivan.RWCybleTool.DataParameterControls.Controls
             // The DataContext of the nearest enclosing DataGrid is given to the button, so the
             // command binding resolves against the grid, not the row. With no grid above, the
             // button keeps its inherited context.
-            DependencyObject parent = VisualTreeHelper.GetParent(this.Parent);
+            DependencyObject parent = VisualTreeHelper.GetParent(this.Parent ?? this);
             while (parent != null && !(parent is DataGrid))
             {
                 parent = VisualTreeHelper.GetParent(parent);                
