@@ -155,21 +155,22 @@ namespace Galrivan.RWCybleTool.DataParameterControls.Controls
             {
                 try
                 {
-                    // Free culture parse first; Format is only tried when this fails.
-                    d = DateTime.Parse(value);
+                    // Exact Format first when set; otherwise the free culture parse.
+                    d = string.IsNullOrEmpty(Format)
+                        ? DateTime.Parse(value)
+                        : DateTime.ParseExact(value, Format, Thread.CurrentThread.CurrentCulture);
                 }
                 catch (FormatException)
                 {
                     error = true;
                 }
             }
-            // A second chance with the exact Format in the current culture, for text the free
-            // parse rejects.
+            // A second chance with the free culture parse, for text the exact Format rejects.
             if (error && !string.IsNullOrEmpty(Format))
             {
                 try
                 {
-                    d = DateTime.ParseExact(value, Format, Thread.CurrentThread.CurrentCulture);
+                    d = DateTime.Parse(value);
                     error = false;
                 }
                 catch (FormatException)
@@ -319,6 +320,7 @@ namespace Galrivan.RWCybleTool.DataParameterControls.Controls
         public override void Reset()
         {
             // Clearing internalUpdate afterwards lets user edits be sent again after a reset.
+            internalUpdate = true;
             Value = string.Empty;
             internalUpdate = false;
         }
