@@ -172,6 +172,7 @@ namespace Galrivan.RWCybleTool.DataParameterControls.Controls
         public override void Reset()
         {
             // Clearing internalUpdate afterwards lets user edits be sent again after a reset.
+            internalUpdate = true;
             Value = string.Empty;
             internalUpdate = false;
         }
