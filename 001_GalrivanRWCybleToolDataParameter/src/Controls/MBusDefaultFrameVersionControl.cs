@@ -120,7 +120,7 @@ namespace Galrivan.RWCybleTool.DataParameterControls.Controls
                 var indexParam = kvPair.Key;
                 // Only clears ToUpdate after SendUpdate, so the send must stay first or the flag
                 // would be set again.
-                if(index == indexParam)
+                if(indices.ContainsKey(indexParam) && index == indices[indexParam])
                 {
                     //We are updating the same value, no need to update, so we avoid showing the "Update" column 
                     param.ToUpdate = false;
