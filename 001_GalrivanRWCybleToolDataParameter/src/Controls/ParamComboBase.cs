@@ -85,6 +85,7 @@ namespace Galrivan.RWCybleTool.DataParameterControls.Controls
 
         public override void Reset()
         {
+            internalUpdate = true;
             Value = string.Empty;
             internalUpdate = false;
         }
