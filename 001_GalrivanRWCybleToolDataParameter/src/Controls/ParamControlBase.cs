@@ -95,10 +95,14 @@ namespace Galrivan.RWCybleTool.DataParameterControls.Controls
         protected virtual void Init(ViewDataParameter elem)
         {
             Reset();
+            if (null != param)
+            {
+                param.PropertyChanged -= ParamPropertyChanged;
+            }
             param = elem;
             UpdateInternalTry(ValueFromParam, "ValueFromParam");
-            // Each DataContext change adds a handler to the new parameter; Dispose removes it only
-            // from the last one.
+            // Each DataContext change moves the handler from the previous parameter to the new one;
+            // Dispose removes it from the current one.
             param.PropertyChanged += ParamPropertyChanged;
         }
 
