@@ -188,9 +188,8 @@ namespace Galrivan.RWCybleTool.DataParameterControls.Controls
 		{
 			isReadOnlyForced = readOnly;
 
-			// The box becomes read-only even when readOnly is false; the flag only affects later
-			// SetReadOnly calls.
-			txtBox.IsReadOnly = true;
+			// Releasing the force falls back to the parameter's own read-only setting.
+			SetReadOnly(readOnly || (null != param && param.ReadOnly));
 		}
 
 		private void SetValue(string value)
@@ -230,6 +229,7 @@ namespace Galrivan.RWCybleTool.DataParameterControls.Controls
 
 		public override void Reset()
 		{
+			internalUpdate = true;
 			Value = string.Empty;
 			internalUpdate = false;
 		}
