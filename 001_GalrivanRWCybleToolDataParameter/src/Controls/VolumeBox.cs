@@ -53,6 +53,10 @@ namespace Galrivan.RWCybleTool.DataParameterControls.Controls
         protected override void ParamDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             base.ParamDataContextChanged(sender, e);
+            if (paramVolume != null)
+            {
+                paramVolume.RemoveListener(Listener);
+            }
             paramVolume = param as ViewVolumeParameter;
             if (paramVolume == null)
             {
