@@ -13,6 +13,7 @@ namespace Galrivan.ClientControl
     {
         public GalrivanEvolutionControl()
         {
+            this.SetCurrentValue(DatesProperty, new ObservableCollection<DateTime>());
             this.InitializeComponent();
         }
 
@@ -182,7 +183,7 @@ namespace Galrivan.ClientControl
             // DateTime equality, so only entries with a zero time of day match.
             for (var i = 30; i >= 0; i--)
             {
-                if (Dates.Contains(ReferenceDate.AddDays(i * -1)))
+                if (Dates != null && Dates.Contains(ReferenceDate.AddDays(i * -1)))
                 {
                     EvolutionSlider.DateTicks.Add(i);
                 }
