@@ -32,7 +32,7 @@ namespace Galrivan.ClientControl
         /// <summary>
         /// Only arrange reads the alignment, so a change needs no new measure.
         /// </summary>
-        public static readonly DependencyProperty TwoThirdAlignmentProperty = DependencyProperty.Register("TwoThirdHorizontalAlignment", typeof(GalrivanTwoThirdHorizontalAlignment), typeof(GalrivanPanel6),
+        public static readonly DependencyProperty TwoThirdAlignmentProperty = DependencyProperty.Register("TwoThirdAlignment", typeof(GalrivanTwoThirdHorizontalAlignment), typeof(GalrivanPanel6),
             new FrameworkPropertyMetadata(GalrivanTwoThirdHorizontalAlignment.Left, FrameworkPropertyMetadataOptions.AffectsArrange));
 
         // Déclaration des routed event
@@ -520,10 +520,9 @@ namespace Galrivan.ClientControl
                 size = Size.Empty;
                 foreach (UIElement child in this.InternalChildren.Cast<UIElement>().Where(x => GetPosition(x) != DisplayPosition.Value).ToList())
                 {
-                    // The height offered is the child's own desired height from the last pass, so
-                    // the strip height comes from the previous layout rather than from this panel.
-                    // A child never measured before gets zero.
-                    child.Measure(new Size(availableSize.Width / 5, child.DesiredSize.Height));
+                    // The height offered is the panel's available height, so each strip child
+                    // sizes its height to its own content.
+                    child.Measure(new Size(availableSize.Width / 5, availableSize.Height));
                     // Only the last child measured is kept, so the strip height used below is that
                     // child's, not the tallest one's.
                     size = child.DesiredSize;
