@@ -12,8 +12,8 @@ namespace Galrivan.ClientControl
     {
         private Button addButton;
         /// <summary>
-        /// Starts false, yet the button's visibility is only changed when this setter runs after
-        /// the template is applied.
+        /// Starts false; the button's visibility is synced to it when the template is applied
+        /// and whenever the setter runs afterwards.
         /// </summary>
         private bool canAddTabItem = false;
 
@@ -52,6 +52,7 @@ namespace Galrivan.ClientControl
                 // Binds the public OnAddTabItem(object, RoutedEventArgs) overload, which raises
                 // the event and then the virtual hook.
                 this.addButton.Click += new RoutedEventHandler(OnAddTabItem);
+                this.addButton.Visibility = this.canAddTabItem ? Visibility.Visible : Visibility.Collapsed;
             }
         }
 
