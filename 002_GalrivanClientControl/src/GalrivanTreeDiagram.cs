@@ -207,7 +207,7 @@ namespace Galrivan.ClientControl
         /// </summary>
         internal virtual void Delete(Node node)
         {
-            foreach (Link deleteLink in node.LinksOutOf)
+            foreach (Link deleteLink in node.LinksOutOf.ToList<Link>())
             {
                 Delete(deleteLink);
             }
