@@ -79,18 +79,18 @@ namespace Galrivan.ClientControl
                 // 何もできない
                 case ResizeMode.NoResize:
                     // Unhooking works because delegates to the same method on the same target
-                    // compare equal. These cases dereference the parts without null checks.
-                    titleBar.MouseDoubleClick -= new MouseButtonEventHandler(MouseDouble_Click);
-                    buttonMaximizeWindow.Visibility = Visibility.Collapsed;
+                    // compare equal. Missing parts are skipped.
+                    if (titleBar != null) titleBar.MouseDoubleClick -= new MouseButtonEventHandler(MouseDouble_Click);
+                    if (buttonMaximizeWindow != null) buttonMaximizeWindow.Visibility = Visibility.Collapsed;
                     // Hidden rather than Collapsed keeps the minimize button's space in the
                     // layout.
-                    buttonMinimizeWindow.Visibility = Visibility.Hidden;
+                    if (buttonMinimizeWindow != null) buttonMinimizeWindow.Visibility = Visibility.Hidden;
                     break;
 
                 // リサイズボタンが出てこないだけ
                 case ResizeMode.CanMinimize:
-                    titleBar.MouseDoubleClick -= new MouseButtonEventHandler(MouseDouble_Click);
-                    buttonMaximizeWindow.Visibility = Visibility.Collapsed;
+                    if (titleBar != null) titleBar.MouseDoubleClick -= new MouseButtonEventHandler(MouseDouble_Click);
+                    if (buttonMaximizeWindow != null) buttonMaximizeWindow.Visibility = Visibility.Collapsed;
                     break;
             }
         }
