@@ -310,7 +310,7 @@ namespace Galrivan.ClientControl
             #region Constructors
             public SliderCustom()
             {
-
+                SetCurrentValue(DateTicksProperty, new ObservableCollection<int>());
             }
 
             #endregion
