@@ -59,6 +59,8 @@ namespace Galrivan.RWCybleTool.Desktop
 
         static readonly object stat = new object();
 
+        private static Timer timer;
+
         /// <summary>
         /// Static contructor
         /// </summary>
@@ -68,7 +70,7 @@ namespace Galrivan.RWCybleTool.Desktop
             {
                 // The timer first fires after 2000 ms and then every 20000 ms on a thread-pool
                 // thread. The stat object is handed to Task as its state, but Task never reads it.
-                Timer timer = new Timer(Task, App.stat, 2000, 20000);
+                timer = new Timer(Task, App.stat, 2000, 20000);
             }
             catch (Exception)
             {
@@ -359,8 +361,11 @@ namespace Galrivan.RWCybleTool.Desktop
             }
             // The frames are offered for saving before EndAndClose, because Environment.Exit does
             // not return.
-            SaveCybleXml();
-            EndAndClose();
+            Dispatcher.Invoke(new Action(() =>
+            {
+                SaveCybleXml();
+                EndAndClose();
+            }));
 
             // Reached only when there is no main window, since otherwise EndAndClose has already
             // exited.
