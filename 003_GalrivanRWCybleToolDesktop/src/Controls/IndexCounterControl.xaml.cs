@@ -185,9 +185,9 @@ namespace Galrivan.RWCybleTool.Desktop.Controls
             try
             {
                 // Conversion runs first. Any exception is reported as out of range, and the digit
-                // rules are skipped. Assigning PulseValue raises OnDataChanged whenever the value
-                // changes.
-                PulseValue = volConverter.PulseValueFromVolume(IndexStr.Value);
+                // rules are skipped. PulseValue itself is only assigned when the text is
+                // committed.
+                volConverter.PulseValueFromVolume(IndexStr.Value);
             }
             catch
             {
