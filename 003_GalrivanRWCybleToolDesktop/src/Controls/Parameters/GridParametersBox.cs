@@ -48,7 +48,7 @@ namespace Galrivan.RWCybleTool.Desktop.Controls.Parameters
 			marginColumn = 5;
 			marginRow = 5;
 			// Falls back to the default label look if the resource is not found.
-			titleLabelStyle = FindResource("TitleLabelStyle") as Style;
+			titleLabelStyle = TryFindResource("TitleLabelStyle") as Style;
 
 		}
 
