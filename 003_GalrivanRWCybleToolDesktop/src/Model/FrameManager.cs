@@ -682,7 +682,8 @@ namespace Galrivan.RWCybleTool.Desktop.Model
 			}
 			catch (Exception ex)
 			{
-				Log(Logger.Level.DEV, "->WriteConfig Error: " + ex.Message);
+				Log(Logger.Level.ERROR, "->WriteConfig Error: " + ex.Message);
+				throw;
 			}
 			finally
 			{
