@@ -105,8 +105,8 @@ namespace Galrivan.RWCybleTool.Desktop.View.Dialog
 
         private void FileNameTextBoxTextChanged(object sender, RoutedEventArgs e)
         {
-            // CanSave reads FileName, not the box text.
-            this.saveButton.IsEnabled = this.CanSave;
+            // CanSave reads FileName, which is set only on Save, so the box text is used here.
+            this.saveButton.IsEnabled = !string.IsNullOrEmpty(this.fileNameTextBox.Text);
         }
     }
 }
