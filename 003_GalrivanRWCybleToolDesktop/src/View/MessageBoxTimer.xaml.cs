@@ -25,6 +25,7 @@ namespace Galrivan.RWCybleTool.Desktop.View
                 this.msgTimer = new System.Timers.Timer(1000);
                 this.msgTimer.Elapsed += this.DisplayTimerInOkButton;
                 this.msgTimer.Start();
+                this.Closed += (s, e) => this.msgTimer.Dispose();
 		}
 
         private delegate void GetOwnerMethod();
