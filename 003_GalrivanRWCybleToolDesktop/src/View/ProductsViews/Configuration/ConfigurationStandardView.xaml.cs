@@ -87,7 +87,9 @@ namespace Galrivan.RWCybleTool.Desktop.View.ProductsViews.Configuration
         {
             // Only the Up list is rebuilt on collection changes. Down keeps the identity snapshot
             // taken when the source was set.
-            InitListUp(ItemsSource as IEnumerable<ViewDataParameter>);
+            var items = ItemsSource as IEnumerable<ViewDataParameter>;
+            if (items == null) { return; }
+            InitListUp(items);
         }
 
         private void InitList(IEnumerable<ViewDataParameter>  items)
