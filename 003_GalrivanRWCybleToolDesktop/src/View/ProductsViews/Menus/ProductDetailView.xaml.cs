@@ -193,7 +193,12 @@ namespace Galrivan.RWCybleTool.Desktop.View.ProductsViews.Menus
             if (State == States.ConfigurationState)
             {
                 if (bool.Parse(configState != null ? configState.ToString() : bool.FalseString))
-                    ShowUserControls(States.InfosState, true);
+                {
+                    if (Dispatcher.CheckAccess())
+                        ShowUserControls(States.InfosState, true);
+                    else
+                        Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() => ShowUserControls(States.InfosState, true)));
+                }
             }
         }
 
