@@ -38,10 +38,18 @@ namespace Galrivan.RWCybleTool.Desktop.View.ProductsViews
                 return;
             }
 
-            // The waiting overlay opened here is closed only at the end of UpdateAlarmDisplay, so
-            // an exception in between leaves it showing.
+            // The waiting overlay opened here is closed at the end of UpdateAlarmDisplay, or
+            // below if an exception occurs in between.
             FrameManager.GetInstance().SendEvent(new EventWaiting(true, ResxStrings.ReadingMessage, false));
-            this.UpdateAlarm(this.ctx, cyble);
+            try
+            {
+                this.UpdateAlarm(this.ctx, cyble);
+            }
+            catch
+            {
+                FrameManager.GetInstance().SendEvent(new EventWaiting(false, null, false));
+                throw;
+            }
         }
 
         private void UpdateAlarm(ProductAlarmsContext ctx, ICyble cyble)
