@@ -13,8 +13,8 @@ namespace Galrivan.RWCybleTool.Desktop.ViewModel.Product.Configuration.Component
    {
       #region Fields
 
-      private const int MinMonth = 1;
-      private const int MaxMonth = 12;
+      private const int MinMonth = 0;
+      private const int MaxMonth = 11;
       private const int MinDay = 1;
       private const int MaxDay = 31;
       private const int MinMinute = 0;
@@ -54,7 +54,7 @@ namespace Galrivan.RWCybleTool.Desktop.ViewModel.Product.Configuration.Component
 
       /// <summary>
       /// countOfUse sets how many 6-byte periods GetValue and OldValueString read from the stored
-      /// parameter, so the data must hold at least 6 * countOfUse bytes.
+      /// parameter, so data that is not empty must hold at least 6 * countOfUse bytes.
       /// </summary>
       public TimeOfUseControlViewModel(int countOfUse, int indexOfUse)
          : base(indexOfUse == 0 ? ParamReference.RCM1TmeOfUse : ParamReference.RCM2TimeOfUse)
@@ -217,7 +217,7 @@ namespace Galrivan.RWCybleTool.Desktop.ViewModel.Product.Configuration.Component
          var tempBytes = new byte[6];
          Array.Copy(bytes, indexOfUse * 6, tempBytes, 0, 6);
 
-         var oldbytes = Convert.FromBase64String(OldValue);
+         var oldbytes = string.IsNullOrEmpty(OldValue) ? new byte[12] : Convert.FromBase64String(OldValue);
          var tempOldBytes = new byte[6];
          Array.Copy(oldbytes, indexOfUse * 6, tempOldBytes, 0, 6);
 
@@ -248,7 +248,8 @@ namespace Galrivan.RWCybleTool.Desktop.ViewModel.Product.Configuration.Component
          // 25-29		0x1F		End Day Bits (0- day preceding start of period, 1-31 day of month)
          // 32-37		0x3F		End Minute Bits (0-59 minute of the hour)
          // 38-42		0x1F		End Hour Bits (0-23 hour of the day)
-         var value = Convert.FromBase64String(dataParameter.ToUpdate ? dataParameter.Update : dataParameter.Value);
+         var storedValue = dataParameter.ToUpdate ? dataParameter.Update : dataParameter.Value;
+         var value = string.IsNullOrEmpty(storedValue) ? new byte[6 * countOfUse] : Convert.FromBase64String(storedValue);
          // The whole multi-period value is rebuilt so the other period's bytes and unused bits are
          // written back unchanged.
          var bitsAll = new byte[48 * countOfUse];
@@ -332,7 +333,7 @@ namespace Galrivan.RWCybleTool.Desktop.ViewModel.Product.Configuration.Component
       {
          get
          {
-            var value = Convert.FromBase64String(OldValue);
+            var value = string.IsNullOrEmpty(OldValue) ? new byte[6 * countOfUse] : Convert.FromBase64String(OldValue);
             var bitsAll = new byte[48 * countOfUse];
 
             // fill all bytes
