@@ -211,6 +211,8 @@ namespace Galrivan.RWCybleTool.Tests
         {
             Open(Meters);
             manager.Identify(1);
+            // A page made before this one.
+            new ProductInfosContext();
             var infos = new ProductInfosContext();
             infos.UpdateInfoList(CybleManager.GetCyble("12345678"));
             WaitFor(() => !manager.IsServiceStarted());

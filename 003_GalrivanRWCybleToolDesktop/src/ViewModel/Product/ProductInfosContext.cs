@@ -53,14 +53,14 @@ namespace Galrivan.RWCybleTool.Desktop.ViewModel.Product
 		private readonly List<int> infos;
 
 		/// <summary>
-		/// The product that is currently proceed as static filed.
+		/// The product that is currently proceed.
 		/// </summary>
-		private static ProductType product;
+		private ProductType product;
 
 		/// <summary>
-		/// The norm that is currently proceed as static filed.
+		/// The norm that is currently proceed.
 		/// </summary>
-		private static UtilsFrameManager.Norm norm;
+		private UtilsFrameManager.Norm norm;
 
 		/// <summary>
 		/// Occurs when a property value changes.
@@ -142,7 +142,7 @@ namespace Galrivan.RWCybleTool.Desktop.ViewModel.Product
 
 				if (Miu != null)
 				{
-					CheckProduct(Miu.ProductType);
+					CheckProduct(Miu.ProductType, Miu.Norm);
 				}
 			}
 
@@ -155,9 +155,9 @@ namespace Galrivan.RWCybleTool.Desktop.ViewModel.Product
 		/// <param name="pproduct">The pproduct.</param>
 		internal void CheckProduct(ProductType pproduct, UtilsFrameManager.Norm pnorm = UtilsFrameManager.Norm.Default)
 		{
-			// product and norm are static, so this compares against the last pair set by any
-			// instance and leaves infos untouched when it matches.
-			if (product == pproduct && norm == pnorm)
+			// product and norm belong to this instance, so infos is left untouched when the pair
+			// matches the last one set here and the id list is already filled.
+			if (product == pproduct && norm == pnorm && infos.Count > 0)
 			{
 				return;
 			}
