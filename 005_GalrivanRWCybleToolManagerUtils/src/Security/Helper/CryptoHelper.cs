@@ -33,7 +33,7 @@ namespace Galrivan.RWCybleTool.Manager.Utils.Security.Helper
             }
             catch (Exception)
             {
-                return new byte[4];
+                throw;
             }
         }
 
