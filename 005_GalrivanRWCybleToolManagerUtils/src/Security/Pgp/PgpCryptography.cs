@@ -48,8 +48,8 @@ namespace Galrivan.RWCybleTool.Manager.Utils.Security.Pgp
         }
 
         /// <summary>
-        /// Decrypts the file with the secret key ring pgpFile and its passphrase; the file must not
-        /// be signed.
+        /// Decrypts the file with the secret key ring pgpFile and its passphrase; a signature, if
+        /// any, is not checked.
         /// </summary>
         public bool LoadKeys(Action<string> log, string path, string certificate, string pgpFile)
         {

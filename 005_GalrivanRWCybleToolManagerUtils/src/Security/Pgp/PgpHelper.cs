@@ -139,7 +139,7 @@ namespace Galrivan.RWCybleTool.Manager.Utils.Security.Pgp
                         PgpSignatureList p3s = (PgpSignatureList) newFactory2.NextPgpObject();
                         // With no one-pass signature or no trailing signature list, the data
                         // passes unverified unless a signing key stream was given.
-                        if (ops != null && p3s != null)
+                        if (ops != null && p3s != null && publicSignKeyStream != null)
                         {
                             p3 = p3s[0];
                             error = PgpError.PublicKey;
@@ -282,21 +282,16 @@ namespace Galrivan.RWCybleTool.Manager.Utils.Security.Pgp
                 throw new PgpException("PGP can't find public key");
             }
 
-            // The factory is returned after its source stream is disposed by the using block, so
-            // later reads depend on the packets the factory can still reach.
-            using (Stream clear = pbe.GetDataStream(secretPrivateKey))
-            {
-                factory = new PgpObjectFactory(clear);
-            }
+            // The factory reads lazily from the decrypted stream, so that stream is left open.
+            Stream clear = pbe.GetDataStream(secretPrivateKey);
+            factory = new PgpObjectFactory(clear);
             return pbe;
         }
 
         private static PgpObjectFactory GetFactory(PgpCompressedData data)
         {
-            using (Stream stream = data.GetDataStream())
-            {
-                return new PgpObjectFactory(stream);
-            }
+            Stream stream = data.GetDataStream();
+            return new PgpObjectFactory(stream);
         }
 
         /// <summary>
