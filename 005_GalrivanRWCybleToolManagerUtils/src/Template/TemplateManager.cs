@@ -581,6 +581,7 @@ namespace Galrivan.RWCybleTool.Manager.Utils.Template
         /// </summary>
         private static bool xmlValid;
         private static bool xmlIsFirst;
+        private static bool xmlFallbackDone;
         private static string xmlPath;
 
         /// <summary>
@@ -592,6 +593,7 @@ namespace Galrivan.RWCybleTool.Manager.Utils.Template
         {
             xmlValid= true;
             xmlIsFirst = first;
+            xmlFallbackDone = false;
             xmlPath = path;
 
             // The stricter TemplateValidation schema is tried first; the callback falls back to
@@ -631,12 +633,16 @@ namespace Galrivan.RWCybleTool.Manager.Utils.Template
 
         private static void ValidationCallBack(Object sender, ValidationEventArgs e)
         {
+            // Once the second pass has run, later events from the first reader are ignored.
+            if (xmlFallbackDone)
+                return;
+
             //first schema failed -> validation with second schema
             if (xmlIsFirst)
             {
-                // The second pass resets xmlValid and xmlIsFirst, so any later events from this
-                // first reader are treated as second-pass errors.
+                // The second pass resets xmlValid and xmlIsFirst; its result is kept.
                 Validation(xmlPath, false);
+                xmlFallbackDone = true;
                 return;
             }
 
