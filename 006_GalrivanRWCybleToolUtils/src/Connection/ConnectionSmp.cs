@@ -559,21 +559,23 @@ namespace Galrivan.RWCybleTool.Utils.Connection
             int tick = Environment.TickCount;
             do
             {
-                if (receivedCount >= number)
+                lock (syncRoot)
                 {
-                    res = new byte[number];
-                    // The copy happens outside the lock. The reading thread only appends after
-                    // receivedPosition + receivedCount, so these bytes are not overwritten while
-                    // being copied.
-                    Array.Copy(receivedDatas, receivedPosition, res, 0, number);
-                    lock (syncRoot)
+                    if (receivedCount >= number)
                     {
+                        res = new byte[number];
+                        // The copy happens under syncRoot, so the reading thread cannot flush or
+                        // compact the buffer while these bytes are being copied.
+                        Array.Copy(receivedDatas, receivedPosition, res, 0, number);
                         // Position and count are advanced together under syncRoot, so the reading
                         // thread never sees one without the other.
                         receivedPosition += number;
                         receivedCount -= number;
                         ClearOutNeeded();
                     }
+                }
+                if (res != null)
+                {
                     break;
                 }
                 Thread.Sleep(50);
@@ -608,28 +610,26 @@ namespace Galrivan.RWCybleTool.Utils.Connection
             int tick = Environment.TickCount;
             do
             {
-                if (receivedCount >= 2)
+                lock (syncRoot)
                 {
-                    // The first byte is taken as a length prefix. A frame is complete only when
-                    // the count exceeds that length, so the prefix plus its payload are present.
-                    // For example, a prefix of 5 needs at least 6 buffered bytes.
-                    if (receivedCount > receivedDatas[receivedPosition])
+                    if (receivedCount >= 2)
                     {
-                        int count = receivedDatas[receivedPosition];
-                        res = new byte[count];
-                        Array.Copy(receivedDatas, receivedPosition + 1, res, 0, count);
-
-                        lock (syncRoot)
+                        // The first byte is taken as a length prefix. A frame is complete only when
+                        // the count exceeds that length, so the prefix plus its payload are present.
+                        // For example, a prefix of 5 needs at least 6 buffered bytes.
+                        if (receivedCount > receivedDatas[receivedPosition])
                         {
-
+                            int count = receivedDatas[receivedPosition];
+                            res = new byte[count];
+                            Array.Copy(receivedDatas, receivedPosition + 1, res, 0, count);
 
                             // Also consumes the length byte itself, not only the payload.
                             count++;
                             receivedPosition += count;
                             receivedCount -= count;
                             ClearOutNeeded();
+                            break;
                         }
-                        break;
                     }
                 }
                 Thread.Sleep(50);
