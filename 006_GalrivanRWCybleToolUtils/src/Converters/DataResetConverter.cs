@@ -68,10 +68,9 @@ namespace Galrivan.RWCybleTool.Utils.Converters
                 }
 
                 flag = flag << 1;
-                // des is reassigned on every entry while the count is exactly 1, so it ends as the
-                // last entry's name even if that entry's bit is off. This only matters when
-                // exactly one flag is set.
-                if (nbresets == 1)
+                // des takes the name of the entry whose bit made the count reach 1. This only
+                // matters when exactly one flag is set.
+                if (nbresets == 1 && (rawValues & (flag >> 1)) != 0)
                 {
                     des = entry;
                 }
