@@ -40,8 +40,8 @@ namespace Galrivan.RWCybleTool.Utils.Converters
             // targeted type for the result
             this.targetType = targetType;
 
-            // Only the first value's type picks the path; the double path casts the second value
-            // too and throws if it is not a boxed double.
+            // Only the first value's type picks the path; the double path converts the second value
+            // to double too.
             if (values[0] is double)
             {
                 return this.ConvertDouble(values);
@@ -88,7 +88,7 @@ namespace Galrivan.RWCybleTool.Utils.Converters
         private object ConvertDouble(object[] values)
         {
             double one = (double)values[0];
-            double two = (double)values[1];
+            double two = System.Convert.ToDouble(values[1]);
             // A divisor near zero gives 0 instead of infinity.
             double res = Math.Abs(two) < double.Epsilon ? 0d // avoid exception
                                                         : (one * 100d) / two;
