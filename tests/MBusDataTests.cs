@@ -106,6 +106,8 @@ namespace Galrivan.RWCybleTool.Tests
             Assert.Equal(15000, radio.VolumeInPulse(1.5, 3));
             Assert.Equal(4, radio.PulseValueFromVolume("12.345"));
             Assert.Throws<IndexOutOfRangeException>(() => radio.PulseValueFromVolume("1.23456789"));
+            Assert.Equal(0, radio.PulseValueFromVolume("1.2345678"));
+            Assert.Throws<IndexOutOfRangeException>(() => wired.PulseValueFromVolume("1.2345678"));
         }
     }
 }

@@ -177,9 +177,9 @@ namespace Galrivan.RWCybleTool.Utils.Converters
             }
             // With offset 7, "12.345" gives i = 3 and pulse 4.
             int pulse = offset - i;
-            // Valid results lie in (Offset - 7, Offset]. Too many decimals throws instead of
+            // Valid results lie in [0, Offset]. Too many decimals throws instead of
             // returning a pulse.
-            if (pulse <= pulseFormats[pulseFormats.Length - 1] 
+            if (pulse < 0 
                 || pulse > pulseFormats[0])
                   throw new IndexOutOfRangeException("PulseValueFromVolume : " + pulse.ToString() + " out of valid pulse");
             return pulse;
