@@ -32,13 +32,19 @@ namespace Galrivan.RWCybleTool.Utils.Cyble
         static volatile bool syncUpdate = false;
 
         /// <summary>
-        /// Busy-waits for the flag; the check and the set are not one atomic step, so two callers
-        /// can both pass the loop.
+        /// Busy-waits for the flag; the check and the set are done together under one lock, so
+        /// only one caller passes at a time.
         /// </summary>
         private static void Lock()
         {
-            while (syncUpdate) Thread.Sleep(20);
-            lock (rootSync) syncUpdate = true;
+            while (true)
+            {
+                lock (rootSync)
+                {
+                    if (!syncUpdate) { syncUpdate = true; return; }
+                }
+                Thread.Sleep(20);
+            }
         }
 
         private static void Unlock()
