@@ -81,13 +81,14 @@ namespace Galrivan.RWCybleTool.Utils.Export.CsvProductData.Helpers
         #region Read
 
         /// <summary>
-        /// Reads only today's file and does not skip a header line.
+        /// Reads only today's file and skips the header line.
         /// </summary>
         public static IEnumerable<T> Read()
         {
             DelimitedFileEngine<T> engine = new DelimitedFileEngine<T>(Encoding.UTF8);
             engine.Options.Delimiter = CsvConstants.Separator;
             engine.Options.IgnoreEmptyLines = true;
+            engine.Options.IgnoreFirstLines = 1;
             return engine.ReadFile(GetFileName());
         }
 
