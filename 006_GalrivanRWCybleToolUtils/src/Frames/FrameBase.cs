@@ -875,7 +875,7 @@ namespace Galrivan.RWCybleTool.Utils.Frames
                 var elems = new FrameElementData[count];
 
                 for (int it = 0; it < count; it++)
-                    elems[it] = new FrameElementData(this, error);
+                    elems[it] = new FrameElementData(elements.ElementAt(it) as FrameElementBitFieldElem, error);
 
                 return elems.ToArray();
             }
