@@ -17,7 +17,7 @@ namespace Galrivan.RWCybleTool.Utils.MBus
             allAlarms.AddRange(headerAlarms.AllAlarms.Select(arg => (EAlarmType) arg));   
 
             // Too short to decode: manufacturer, version and device keep their defaults.
-            if (header.Length < 10)
+            if (header.Length < 11)
             {
                 return;
             }
@@ -26,7 +26,7 @@ namespace Galrivan.RWCybleTool.Utils.MBus
             Version = header[8];
             Device = header[9];
             Meter = string.Empty;
-            // This reads header[10], so a 10-byte header throws IndexOutOfRangeException.
+            // This reads header[10], so the header needs at least 11 bytes.
             IsLongHeader = (0x72 == header[10] || 0x8b == header[10]);
 
             Initialyze(header);
@@ -66,7 +66,7 @@ namespace Galrivan.RWCybleTool.Utils.MBus
             }
 
             // Too short to hold the status byte: no alarms are parsed.
-            if (header.Length < Pos(12))
+            if (header.Length <= Pos(12))
             {
                 return;
             }
