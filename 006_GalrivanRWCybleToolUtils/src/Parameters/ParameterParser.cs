@@ -180,7 +180,7 @@ namespace Galrivan.RWCybleTool.Utils.Parameters
                     continue;
                 }
 
-                var dataCyble = Element(orders[i]) as IFrameElementDataIndex;
+                var dataCyble = ElementDataCyble(orders[i]) as IFrameElementDataIndex;
                 // Cyble-data elements take their value from the cyble text, not the frame, and are
                 // skipped when that text is empty or blank.
                 if (dataCyble != null && !string.IsNullOrWhiteSpace(cyble))
