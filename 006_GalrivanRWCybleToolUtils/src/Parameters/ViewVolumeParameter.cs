@@ -418,9 +418,9 @@ namespace Galrivan.RWCybleTool.Utils.Parameters
                 // The committed pulse is the starting point; pending pulse edits are discarded
                 // just above.
                 inputVolumePulse = int.Parse(paramPulse.Value);
-                // If the committed pulse already includes the x10 step but x10 is now off, the
-                // step is removed before UpdateFromInput works the pulse out again.
-                if (BoolToString.Convert(paramPulseX10.Value) && !IsPulseX10())
+                // If the committed pulse already includes the x10 step, the step is removed
+                // before UpdateFromInput works the pulse out again.
+                if (BoolToString.Convert(paramPulseX10.Value))
                 {
                     inputVolumePulse--;
                 }
