@@ -15,8 +15,8 @@ namespace Galrivan.RWCybleTool.Utils.Transformer
             int month = ((frame[0] & 0xE0) >> 5);
             month += (frame[1] & 1) << 3;
 
-            // Out-of-range day or month falls back to 1 so DateTime never throws; a 5-bit day
-            // cannot exceed 31, so only 0 is replaced.
+            // Out-of-range day or month falls back to 1 so DateTime never throws; a day past
+            // the end of the month is replaced once the year is known.
             if ((day > 31) || (day == 0))
                 day = 1;
 
@@ -30,6 +30,9 @@ namespace Galrivan.RWCybleTool.Utils.Transformer
                 year = 99;
 
             year += 2000;
+
+            if (day > DateTime.DaysInMonth(year, month))
+                day = 1;
 
             var res = new DateTime(year, month, day);
 
