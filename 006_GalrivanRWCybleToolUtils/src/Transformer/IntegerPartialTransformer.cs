@@ -28,10 +28,10 @@ namespace Galrivan.RWCybleTool.Utils.Transformer
             if (1 == size)
                 return data[position];
 
-            var dst = new byte[size];
+            var dst = new byte[Math.Max(size, 4)];
             Array.Copy(data, position, dst, 0, size);
 
-            // ToInt32 needs at least 4 bytes, so a size of 2 or 3 here throws.
+            // ToInt32 needs at least 4 bytes, so a smaller slice is zero-padded above.
             return BitConverter.ToInt32(dst, 0);
         }
 
