@@ -93,6 +93,17 @@ namespace Galrivan.RWCybleTool.Tests
             Edit("technician", "otherPassword", "otherPassword");
             main.CreateUserCommand.Execute(null);
             Assert.Equal(1, errors);
+            // So is a rename to it, and the renamed user stays, in the file too.
+            Edit("operator", "operatorPassword", "operatorPassword");
+            main.CreateUserCommand.Execute(null);
+            main.Users.Value = "operator";
+            Edit("technician", "otherPassword", "otherPassword");
+            main.ModifyUserCommand.Execute(null);
+            Assert.Equal(2, errors);
+            Assert.Equal(new[] { "operator", "technician" }, main.Users.ValueList);
+            signIn = new UsersManager();
+            signIn.LoadUsers();
+            signIn.AuthentifyUser("operator", "operatorPassword");
         }
 
         [Theory]

@@ -102,13 +102,15 @@ namespace Galrivan.RWCybleTool.Utils.UserAuthentification
         }
 
         /// <summary>
-        /// Rename is done as remove then create, so the password is always replaced; if creation
-        /// fails after removal, nothing is saved yet and the store file keeps the old user.
+        /// Rename is done as remove then create, so the password is always replaced; the removal
+        /// is saved at once, so a new name that another user holds is refused before it.
         /// </summary>
         public void UpdateUser(string oldUserName, string newUserName, string password)
         {
             ThrowInvalidOperationExceptionIfMasterUserNotAuthentified();
             ThrowArgumentExceptionIfNameIsMasterUser(oldUserName);
+            if (oldUserName != newUserName && authentifiedUsersManager.GetAllUsers().Any(x => x.Name == newUserName))
+                throw new ArgumentException("User already exist!");
             authentifiedUsersManager.RemoveUser(oldUserName);
             authentifiedUsersManager.CreateUser(newUserName, password);
             authentifiedUsersManager.SaveUsersToStore();
