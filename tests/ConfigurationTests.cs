@@ -10,7 +10,7 @@ using Xunit;
 namespace Galrivan.RWCybleTool.Tests
 {
     /// <summary>
-    /// Job 26: the settings file. Configuration loads it once, in its static constructor, from the
+    /// The settings file. Configuration loads it once, in its static constructor, from the
     /// shared folder under the name of the program's own .config: each start runs in an
     /// application domain of its own, whose .config is a file of the test's.
     /// </summary>

@@ -10,7 +10,7 @@ using Xunit;
 namespace Galrivan.RWCybleTool.Tests
 {
     /// <summary>
-    /// Job 27: the program's logger and its error channel (the frames log: SettingsViewModelsTests).
+    /// The program's logger and its error channel (the frames log: SettingsViewModelsTests).
     /// </summary>
     public class LoggerTests
     {

@@ -14,7 +14,7 @@ using Xunit;
 namespace Galrivan.RWCybleTool.Tests
 {
     /// <summary>
-    /// Job 28: the M-Bus data rules of part 006 on bytes made here.
+    /// The M-Bus data rules of Galrivan.RWCybleTool.Utils on bytes made here.
     /// </summary>
     public class MBusDataTests
     {

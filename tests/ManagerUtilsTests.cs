@@ -13,7 +13,7 @@ using Xunit;
 namespace Galrivan.RWCybleTool.Tests
 {
     /// <summary>
-    /// Job 15 (configuration templates).
+    /// Configuration templates.
     /// </summary>
     public class ManagerUtilsTests : IDisposable
     {

@@ -28,7 +28,7 @@ using UtilsFrameManager = Galrivan.RWCybleTool.Utils.Frames.FrameManager;
 namespace Galrivan.RWCybleTool.Tests
 {
     /// <summary>
-    /// Jobs 8, 9 and 11-16: the Desktop's frame manager, its view models and contexts, on meters of
+    /// The Desktop's frame manager, its view models and contexts, on meters of
     /// the stand-in.
     /// </summary>
     public class MetersTests : IDisposable

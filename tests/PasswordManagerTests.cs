@@ -8,7 +8,7 @@ using Xunit;
 namespace Galrivan.RWCybleTool.Tests
 {
     /// <summary>
-    /// Jobs 22-24: PasswordManager's view models joined as MainWindow joins them, the views played
+    /// PasswordManager's view models joined as MainWindow joins them, the views played
     /// by the test.
     /// </summary>
     public class PasswordManagerTests : IDisposable

@@ -12,7 +12,7 @@ using FrameManager = Galrivan.RWCybleTool.Desktop.Model.FrameManager;
 namespace Galrivan.RWCybleTool.Tests
 {
     /// <summary>
-    /// Job 17: the recalibration of ultrasonic Intelis meters of the stand-in, through the process
+    /// The recalibration of ultrasonic Intelis meters of the stand-in, through the process
     /// and the fabric as the recalibration page builds them.
     /// </summary>
     public class RecalibrationTests : IDisposable

@@ -26,7 +26,7 @@ using Xunit;
 namespace Galrivan.RWCybleTool.Tests
 {
     /// <summary>
-    /// Job 6 and part 005's key store: meter key files made here, imported into the program's key
+    /// Key files and the key store: meter key files made here, imported into the program's key
     /// store (keyStore.dat in the shared settings folder).
     /// </summary>
     public class SecurityTests : IDisposable

@@ -11,7 +11,7 @@ using Xunit;
 namespace Galrivan.RWCybleTool.Tests
 {
     /// <summary>
-    /// Jobs 5, 7, 18 and 19: the connection settings and the application settings of the Desktop,
+    /// The connection settings and the application settings of the Desktop,
     /// in the settings file of this program (the test host) in the shared folder.
     /// </summary>
     public class SettingsViewModelsTests : IDisposable

@@ -11,7 +11,7 @@ using Xunit;
 namespace Galrivan.RWCybleTool.Tests
 {
     /// <summary>
-    /// Job 25: users file protected by DPAPI (part 004)
+    /// Users file protected by DPAPI (Galrivan.Mcn.Utils.UserAuthentification)
     /// </summary>
     public class UserAuthentificationTests : IDisposable
     {

@@ -7,8 +7,8 @@ using Xunit;
 namespace Galrivan.RWCybleTool.Tests
 {
     /// <summary>
-    /// Job 2 and the rules of the program's users file, Users.dat in the shared settings folder
-    /// (jobs 22-24 go through PasswordManagerTests).
+    /// The sign-in and the rules of the program's users file, Users.dat in the shared settings folder
+    /// (its administration goes through PasswordManagerTests).
     /// </summary>
     public class UsersManagerTests : IDisposable
     {
