@@ -322,12 +322,12 @@ namespace Galrivan.RWCybleTool.Desktop
         private void ApplicationDispatcherUnhandledException(object sender, System.Windows.Threading.DispatcherUnhandledExceptionEventArgs e)
         {
             log.Error("ApplicationDispatcherUnhandledException:" + e.Exception.Message);
-            //  V2.6.9: CLA#3576:	Request Setup Read fails on time out detection error -> instead of crashing
+            //  V2.6.9: Request Setup Read fails on time out detection error -> instead of crashing
             Logger.UIMessage(e.Exception, Desktop.Resources.ResxStrings.Error, false);
             // Marking the exception handled keeps the application running after an error on the UI
             // thread.
             e.Handled = true;
-            // V2.6.9: Issue #1.14 Bug Water Manufacturer Mode on error at write send
+            // V2.6.9: Bug Water Manufacturer Mode on error at write send
             Model.FrameManager.GetInstance().EndWaiting();
         }
 
@@ -342,7 +342,7 @@ namespace Galrivan.RWCybleTool.Desktop
             // ExceptionObject is not always an Exception, which is why there are three branches
             // below.
             var exception = e.ExceptionObject as Exception;
-            // V2.5.4: Issue #1.3 System XML Foundation 43 - Call for time out detection issue when CurrentDomain UnhandledExeption -> no more exit to application
+            // V2.5.4: Call for time out detection issue when CurrentDomain UnhandledExeption -> no more exit to application
             if (exception != null)
             {
                 log.Error(String.Format("Application CurrentDomainUnhandledException : Exception {0}\nInnerException : {1}\nStackTrace :\n{2}",
@@ -374,7 +374,7 @@ namespace Galrivan.RWCybleTool.Desktop
 
         private void EndAndClose()
         {
-            // V2.5.4: Issue #1.3 System XML Foundation 43 - Call for time out detection issue when CurrentDomain UnhandledExeption -> no more exit to application
+            // V2.5.4: Call for time out detection issue when CurrentDomain UnhandledExeption -> no more exit to application
             if (MainWindow == null)
                 return;
             var context = MainWindow.DataContext as Desktop.ViewModel.MainWindowDataContext;

@@ -72,7 +72,7 @@ namespace Galrivan.RWCybleTool.Utils.Parameters
 
         #region Properties 
         /// <summary>
-        /// DEMANDE 91104 Gest des param non significatif en reef pour dlg Params pré-appairage
+        /// Gest des param non significatif en reef pour dlg Params pré-appairage
         /// Utilisé dans le cas ou il n'y a pas de pulseX10 (num standard, etc)
         /// </summary>
         public bool PulseX10Activated { get; set; }
@@ -542,7 +542,7 @@ namespace Galrivan.RWCybleTool.Utils.Parameters
         internal bool IsPulseX10()
         {
           // When x10 is not activated, x10 is always reported as off.
-          if (!PulseX10Activated)  // DEMANDE 91104 Gest param non significatif en reef pour dlg Params pré-appairage 
+          if (!PulseX10Activated)  // Gest param non significatif en reef pour dlg Params pré-appairage 
             { return false; }
             try
             {
