@@ -28,7 +28,7 @@ namespace Galrivan.RWCybleTool.Desktop.View
                 this.Closed += (s, e) => this.msgTimer.Dispose();
 		}
 
-        private delegate void GetOwnerMethod();
+        private delegate void CountDownMethod();
 
         /// <summary>
         /// System.Timers.Timer raises Elapsed on a thread-pool thread, so the countdown and button
@@ -36,10 +36,10 @@ namespace Galrivan.RWCybleTool.Desktop.View
         /// </summary>
         private void DisplayTimerInOkButton(object source, ElapsedEventArgs e)
         {
-            this.Dispatcher.Invoke(new GetOwnerMethod(this.GetOwner));
+            this.Dispatcher.Invoke(new CountDownMethod(this.CountDown));
         }
 
-        private void GetOwner()
+        private void CountDown()
         {
             // Example: after 15 ticks of 1000 ms the counter reaches 0, about 15 s after
             // construction.
