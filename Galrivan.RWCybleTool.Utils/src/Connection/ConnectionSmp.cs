@@ -572,11 +572,8 @@ namespace Galrivan.RWCybleTool.Utils.Connection
                         receivedPosition += number;
                         receivedCount -= number;
                         ClearOutNeeded();
+                        break;
                     }
-                }
-                if (res != null)
-                {
-                    break;
                 }
                 Thread.Sleep(50);
             } while (readTimeout > (Environment.TickCount - tick));

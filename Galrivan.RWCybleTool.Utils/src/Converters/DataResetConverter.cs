@@ -65,15 +65,15 @@ namespace Galrivan.RWCybleTool.Utils.Converters
                 if ((rawValues & flag) != 0)
                 {
                     nbresets++;
+                    // des takes the name of the entry whose bit made the count reach 1. This only
+                    // matters when exactly one flag is set.
+                    if (nbresets == 1)
+                    {
+                        des = entry;
+                    }
                 }
 
                 flag = flag << 1;
-                // des takes the name of the entry whose bit made the count reach 1. This only
-                // matters when exactly one flag is set.
-                if (nbresets == 1 && (rawValues & (flag >> 1)) != 0)
-                {
-                    des = entry;
-                }
             }
 
             // Two or more flags give a count such as "3 <Resets>" instead of a name; no flags
