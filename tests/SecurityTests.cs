@@ -93,6 +93,12 @@ namespace Galrivan.RWCybleTool.Tests
                 Assert.Equal("True|True|0|False", ConfigurationTests.StartDesktop(folder).ReadKeyFile(keyFile, secretFile, publicFile, "wrong passphrase"));
                 Assert.Equal("True|False|1|True", ConfigurationTests.StartDesktop(folder).ReadKeyFile(keyFile, secretFile, publicFile, "passphrase"));
                 Assert.Equal(MeterKey, KeyStoreFactory.Create().GetSignatureKey(Meter()));
+
+                // Encrypted also to a recipient whose secret key isn't held here.
+                var other = generator.GenerateKeyPair();
+                var sharedFile = Write("shared.pgp", output => EncryptAndSign(output, Encoding.UTF8.GetBytes(csv), secretKey,
+                    new PgpPublicKey(PublicKeyAlgorithmTag.RsaGeneral, other.Public, DateTime.UtcNow)));
+                Assert.Equal("True|False|1|True", ConfigurationTests.StartDesktop(folder).ReadKeyFile(sharedFile, secretFile, publicFile, "passphrase"));
             }
         }
 
@@ -141,10 +147,11 @@ namespace Galrivan.RWCybleTool.Tests
             return path;
         }
 
-        private static void EncryptAndSign(Stream output, byte[] data, PgpSecretKey key)
+        private static void EncryptAndSign(Stream output, byte[] data, PgpSecretKey key, params PgpPublicKey[] others)
         {
             var encryption = new PgpEncryptedDataGenerator(SymmetricKeyAlgorithmTag.Aes128, true, new SecureRandom());
             encryption.AddMethod(key.PublicKey);
+            Array.ForEach(others, encryption.AddMethod);
             using (var encrypted = encryption.Open(output, new byte[4096]))
             using (var compressed = new PgpCompressedDataGenerator(CompressionAlgorithmTag.Zip).Open(encrypted))
             {

@@ -258,8 +258,8 @@ namespace Galrivan.RWCybleTool.Manager.Utils.Security.Pgp
 
         /// <summary>
         /// Selects the encrypted packet whose key id has a matching secret key and builds a factory
-        /// over its decrypted stream. FindSecretKey throws ArgumentException for any recipient
-        /// whose key is missing from the bundle, so every listed recipient must be present there.
+        /// over its decrypted stream. Recipients whose key is missing from the bundle are passed
+        /// over; the first one held is used.
         /// </summary>
         private static PgpPublicKeyEncryptedData GetPublicKeyAndFactory(ref PgpObjectFactory factory,
                                                                         System.Collections.IEnumerable list,
@@ -274,6 +274,7 @@ namespace Galrivan.RWCybleTool.Manager.Utils.Security.Pgp
                 if (secretPrivateKey != null)
                 {
                     pbe = pgpPub;
+                    break;
                 }
             }
 
@@ -337,7 +338,7 @@ namespace Galrivan.RWCybleTool.Manager.Utils.Security.Pgp
             PgpSecretKey pK = secretKeyRing.GetSecretKey(keyId);
             if (pK == null)
             {
-                throw new ArgumentException("Can't find encryption private key.");
+                return null;
             }
 
             return pK.ExtractPrivateKey(pass);
