@@ -39,6 +39,8 @@ namespace Galrivan.RWCybleTool.Utils.Connection
             if (String.IsNullOrEmpty(name))
                 return false;
 
+            // The callback is set before the timer and the worker start, so both see it.
+            feedbackCmd = feedback;
             // The timer aborts the worker if opening takes longer than timeout ms.
             timer = new System.Timers.Timer(timeout);
             timer.Elapsed += new ElapsedEventHandler(TestSerialPortTimeout);
@@ -46,9 +48,6 @@ namespace Galrivan.RWCybleTool.Utils.Connection
             thread = new Thread(TestSerialPort);
 
             thread.Start();
-            // The callback is set after the thread starts, so a worker that finishes very quickly
-            // may not see it.
-            feedbackCmd = feedback;
             if (feedbackCmd != null)
                 return true;
 
