@@ -86,7 +86,7 @@ namespace Galrivan.RWCybleTool.DataParameterControls.Controls
 
         private void ParameterChangedTry(string property)
         {
-            Value = ConvertKeyToIndex(((DataParameter)param).Current);
+            Value = ParamToValue();
         }
 
         private void UpdateParamTry()

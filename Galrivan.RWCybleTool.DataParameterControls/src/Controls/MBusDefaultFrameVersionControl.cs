@@ -94,9 +94,9 @@ namespace Galrivan.RWCybleTool.DataParameterControls.Controls
                 IsEnabled = param.IsEnabled;
             }
 
-            // Always refreshes the selection from Current, whatever property changed, so enabling
-            // and value changes both resync the combo.
-            Value = ConvertKeyToIndex(((DataParameter)param).Current);
+            // Always refreshes the selection as the view shows the parameter, whatever property
+            // changed, so enabling and value changes both resync the combo.
+            Value = ParamToValue();
         }
 
         private void UpdateParamTry()

@@ -52,7 +52,7 @@ namespace Galrivan.RWCybleTool.DataParameterControls.Controls
             }
 
             // Resyncs the selection on every property change, not only on value changes.
-            Value = ConvertKeyToIndex(((DataParameter)param).Current);
+            Value = ParamToValue();
         }
 
         private void UpdateParamTry()

@@ -102,8 +102,8 @@ namespace Galrivan.RWCybleTool.DataParameterControls.Controls
                 IsEnabled = param.IsEnabled;
             }
 
-            // The selection always follows param.Current, whatever property changed.
-            Value = param.Current;
+            // The selection always follows the parameter as the view shows it, whatever property changed.
+            Value = ParamToValue();
         }
     }
 }
